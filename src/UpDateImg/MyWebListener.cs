@@ -1,5 +1,3 @@
-using ServiceStack;
-using ServiceStack.CacheAccess;
 using ServiceStack.Redis;
 using System;
 using System.Collections.Generic;

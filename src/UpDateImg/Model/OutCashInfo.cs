@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ServiceStack.DataAnnotations;
 
 using System.Data;
 using Tools;

@@ -1,0 +1,1 @@
+global using MySqlDbType2 = MySql.Data.MySqlClient.MySqlDbType;
