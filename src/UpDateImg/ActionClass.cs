@@ -535,7 +535,7 @@ namespace UpdateImg
 
             Result rlt = Result.NONE;
             //跳转短信
-            Uri mUrl = new Uri(string.Format("http://gw.renzit.com/Sms/Send?account={0}&password={1}&content={2}&phones={3}", new object[] { "YOUR_SMS_ACCOUNT", "YOUR_SMS_PASSWORD", Msg + "", userMobile + "" }));
+            Uri mUrl = new Uri(string.Format("http://{4}/Sms/Send?account={0}&password={1}&content={2}&phones={3}", new object[] { "YOUR_SMS_ACCOUNT", "YOUR_SMS_PASSWORD", Msg + "", userMobile + "", System.Configuration.ConfigurationManager.AppSettings["SmsGateway_Host"] }));
             WebRequest wbRequests = WebRequest.CreateDefault(mUrl);
             wbRequests.Method = "GET";
             var htRep = wbRequests.GetResponse();
