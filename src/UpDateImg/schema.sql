@@ -1,0 +1,56 @@
+-- Screens of the image-upload version
+CREATE TABLE IF NOT EXISTS SiteInf (
+  site_id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  site_name VARCHAR(100) NOT NULL,
+  state INT NOT NULL DEFAULT 1
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS ChannelInf (
+  channel_id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  site_id INT NOT NULL,
+  channel_name VARCHAR(100) NOT NULL,
+  channel_url VARCHAR(500) NOT NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS FtpServerInf (
+  server_id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  site_id INT NOT NULL,
+  server_name VARCHAR(100) NOT NULL,
+  ftp_ip VARCHAR(100) NOT NULL,
+  ftp_username VARCHAR(100) NOT NULL,
+  ftp_pwd VARCHAR(100) NOT NULL,
+  ftp_ftpRoad VARCHAR(255) NOT NULL DEFAULT '',
+  last_upload VARCHAR(40) NULL,
+  today_upforder INT NOT NULL DEFAULT 0,
+  state INT NOT NULL DEFAULT 1
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS TaskInf (
+  task_id VARCHAR(20) NOT NULL PRIMARY KEY,
+  channel_id INT NOT NULL,
+  site_id INT NOT NULL,
+  forders INT NOT NULL,
+  files INT NOT NULL,
+  state INT NOT NULL DEFAULT 0,
+  finTime VARCHAR(40) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS ForderInf (
+  forder_id VARCHAR(30) NOT NULL PRIMARY KEY,
+  forder_road VARCHAR(700) NOT NULL,
+  forder_sumpin INT NOT NULL,
+  UNIQUE KEY uq_forder_road (forder_road)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS UpDateInf (
+  id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  task_id VARCHAR(20) NOT NULL,
+  forder_id VARCHAR(30) NOT NULL,
+  server_id INT NOT NULL,
+  file_exten VARCHAR(10) NOT NULL,
+  state INT NOT NULL DEFAULT 0,
+  updata_number INT NULL,
+  road_url VARCHAR(255) NULL,
+  name_rand VARCHAR(40) NULL,
+  update_finTime VARCHAR(40) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
