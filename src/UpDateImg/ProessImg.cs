@@ -662,7 +662,7 @@ namespace UpDateImg
 					// spellings listed here match.
 					if("jpeg|JPEG|jpg|JPG|GIF|gif|BMP|bmp".IndexOf(dir.GetFiles()[i].Extension.Substring(1))>=0)
 					{//执行加水印和剪切
-					    ImgProcess.CutAndAddWave(dir.GetFiles()[i].FullName,DirTemp.FullName+"\\"+dir.GetFiles()[i].Name,left,right,top,bottom,waveType,_x,_y);
+					    ImgProcess.CutAndAddWave(dir.GetFiles()[i].FullName,Path.Combine(DirTemp.FullName,dir.GetFiles()[i].Name),left,right,top,bottom,waveType,_x,_y);
 						
 					}
 				}
