@@ -108,7 +108,7 @@ namespace UpdateImg
             rlt = user.Update_Money_Score(user.Money - ut.commission, user.Score - 10); //扣回10个积分
             if (!rlt.IsOK) return new Result(false, "刷手的余额及积分无法更新");
             //3.1、同步资金积分日志
-            rlt = CashLog.Insert(user, ut, "任务佣金", ut.commission*-1, "取消完成任务获取");
+            rlt = CashLog.Insert(user, ut, "取消任务佣金", ut.commission*-1, "取消完成任务获取");
             //3.3、积分同步日志
             rlt = ScoreLog.Insert(user, -10, "取消完成任务获得积分"); //扣回10个积分
 
@@ -123,7 +123,7 @@ namespace UpdateImg
                 {
                     fxc = fxc * -1;
                     rlt = pUser.Update_Money_Score(pUser.Money + fxc, pUser.Score);
-                    rlt = Model.CashLog.Insert(pUser, ut, "任务推广佣金", fxc, "取消推广人员完成任务返现");
+                    rlt = Model.CashLog.Insert(pUser, ut, "取消任务推广佣金", fxc, "取消推广人员完成任务返现");
                 }
             }
 
@@ -139,7 +139,7 @@ namespace UpdateImg
                 {
                     sellfxc = sellfxc * -1;
                     rlt = sellerp.Update_Money_Score(sellerp.Money + sellfxc, sellerp.Score);
-                    rlt = Model.CashLog.Insert(sellerp, ut, "任务推广佣金", sellfxc, "取消推广商家完成发布任务获得");
+                    rlt = Model.CashLog.Insert(sellerp, ut, "取消任务推广佣金", sellfxc, "取消推广商家完成发布任务获得");
                 }
             }
            

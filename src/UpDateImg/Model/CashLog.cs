@@ -578,9 +578,10 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
         {
             User theUser = User.GetByID(theOutCash.userid);
             if (theUser == null) return new Tools.Result(false, "提现的用户信息不存在");
-            // Only one kind-20 row may exist per withdrawal id, whatever its outcome.
+            // Only one kind-20 debit may exist per withdrawal id; the refund that OutCashInfo.Delete
+            // writes (a positive increase) is let through.
             var log = GetByProID(theOutCash.id, 20);
-            if (log != null) return new Tools.Result(false, "提现申请已存在不可重复提交");
+            if (log != null && increase < 0) return new Tools.Result(false, "提现申请已存在不可重复提交");
             Double beforeMoney = GetSumByUser(theUser);
             Double changeMoney = beforeMoney + increase;
             // The withdrawal id goes into proid. usertaskid and shopid are not written.

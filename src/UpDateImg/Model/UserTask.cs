@@ -11,7 +11,7 @@ namespace UpdateImg.Model
         /// </summary>
         private static string SQL_Update_Satatu = "UPDATE zxjy_usertask SET status=?status , flag=?flag , remark='自动完成订单' WHERE id=?id; ";
 
-        private static string SQL_Update_OrderPice = "UPDATE zxjy_usertask A LEFT JOIN zxjy_taskmodel B ON A.taskmodelid= b.id " +
+        private static string SQL_Update_OrderPice = "UPDATE zxjy_usertask A LEFT JOIN zxjy_taskmodel B ON A.taskmodelid= B.id " +
             " SET A.orderprice = B.price * B.auction   WHERE A.id=?userTaskid";
         private static string SQL_Update_TaskEvaluate = "UPDATE zxjy_usertask SET status=5 ,showpicbtn=?showpicbtn  WHERE id=?id ;";
         /// <summary>
