@@ -26,6 +26,7 @@ namespace UpdateImg
 
             _WebH5 = new WebSocketBox(socket_ip, socket_port);
             _WebH5.Start();
+            MyWebListener.Start();
 
             Console.WriteLine("开始监视：http://127.0.0.1:9877/Task ,请不要关闭当前窗口");
             Console.Read();
