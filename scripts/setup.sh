@@ -10,6 +10,13 @@ if [ -n "$missing" ]; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
 fi
+# The SQL was written for a server whose table names and aliases ignore case (b.id for alias B).
+cnf=/etc/mysql/mariadb.conf.d/90-updateimg.cnf
+if [ ! -f $cnf ]; then
+  printf '[mysqld]\nlower_case_table_names=1\n' > $cnf
+  mysqladmin shutdown >/dev/null 2>&1 || true
+  for i in $(seq 1 30); do mysqladmin ping >/dev/null 2>&1 || break; sleep 1; done
+fi
 if ! mysqladmin ping >/dev/null 2>&1; then
   mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
   (mysqld_safe >/dev/null 2>&1 &)

@@ -35,7 +35,7 @@ namespace UpDateImg.Tests
         static long Num(string sql, params object[] v) { return Convert.ToInt64(Db.Scalar(sql, v) ?? 0L); }
 
         /// <summary>A member; a balance is also written to the ledger, which the server keeps Money in step with.</summary>
-        static long NewUser(int opend, decimal money = 0)
+        internal static long NewUser(int opend, decimal money = 0)
         {
             long id = Db.Exec("INSERT INTO zxjy_user(Username, Opend, Money) VALUES (?p0, ?p1, ?p2)", Uniq("u"), opend, money);
             if (money > 0)
@@ -44,7 +44,7 @@ namespace UpDateImg.Tests
         }
 
         /// <summary>A buyer with its bind row and bank card.</summary>
-        static long NewBuyer(decimal money, out string bankAccount)
+        internal static long NewBuyer(decimal money, out string bankAccount)
         {
             long id = NewUser(0, money);
             Db.Exec("INSERT INTO lorbetor_bindbuyer(userid) VALUES (?p0)", id);
@@ -54,7 +54,7 @@ namespace UpDateImg.Tests
         }
 
         /// <summary>A merchant's task with its model (price 100, commission 5) and a time window open now.</summary>
-        static long NewTask(long merchant, int qrnumber, out long modelID, out long timeID)
+        internal static long NewTask(long merchant, int qrnumber, out long modelID, out long timeID)
         {
             string mark = Uniq("M");
             long shop = Db.Exec("INSERT INTO zxjy_shop(userid, shopname) VALUES (?p0, 'Shop')", merchant);
@@ -64,7 +64,7 @@ namespace UpDateImg.Tests
         }
 
         /// <summary>A task already handed to the buyer (commission 4), as UserTask.Insert leaves it.</summary>
-        static long NewUserTask(long buyer, long merchant, int status = 0)
+        internal static long NewUserTask(long buyer, long merchant, int status = 0)
         {
             long model, time;
             long task = NewTask(merchant, 1, out model, out time);

@@ -1,7 +1,14 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Web.Script.Serialization;
 using StackExchange.Redis;
+using UpdateImg.Model;
+using WebSocketSharp;
 using Xunit;
 
 namespace UpDateImg.Tests
@@ -37,6 +44,92 @@ namespace UpDateImg.Tests
         {
             Assert.Contains("不是一个有效的手机号", ServerFixture.Get("?ActionTag=Send_ShortMsg&Mobile=12345&Msg=hi"));
             Assert.Contains("无效的手机号或为空的短信内容", ServerFixture.Get("?ActionTag=Send_ShortMsg&Mobile=13800138000&Msg=%20"));
+        }
+    
+        /// <summary>A buyer's connection to /Task, with the messages it receives and its closing.</summary>
+        class Buyer : IDisposable
+        {
+            public readonly BlockingCollection<string> Messages = new BlockingCollection<string>();
+            public readonly ManualResetEventSlim Closed = new ManualResetEventSlim();
+            readonly WebSocket _Ws;
+
+            public Buyer(string query)
+            {
+                _Ws = new WebSocket("ws://127.0.0.1:" + ConfigurationManager.AppSettings["WebSocketBox_Port"] + "/Task?" + query);
+                _Ws.OnMessage += (s, e) => Messages.Add(e.Data);
+                _Ws.OnClose += (s, e) => Closed.Set();
+                _Ws.Connect();
+            }
+
+            /// <summary>The first message whose Description holds the text, as a dictionary.</summary>
+            public Dictionary<string, object> WaitFor(string text)
+            {
+                string m;
+                while (Messages.TryTake(out m, TimeSpan.FromSeconds(40)))
+                    if (m.Contains(text)) return (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(m);
+                throw new TimeoutException("no message with " + text);
+            }
+
+            public void Dispose() { ((IDisposable)_Ws).Dispose(); }
+        }
+
+        [Fact]
+        public void WebSocket_dispatch_gives_an_open_buyer_one_task()
+        {
+            Db.Exec("UPDATE zxjy_task SET qrnumber=number");
+            string bank;
+            long merchant = ActionTests.NewUser(1, 5000), buyerID = ActionTests.NewBuyer(0, out bank), model, time;
+
+            using (var stranger = new Buyer("UserID=999999999"))
+                Assert.True(stranger.Closed.Wait(10000));
+            using (var first = new Buyer("UserID=" + buyerID))
+            {
+                first.WaitFor("暂无可分配的任务");
+                using (var buyer = new Buyer("UserID=" + buyerID + "&TaskPrice=500"))
+                {
+                    Assert.True(first.Closed.Wait(10000));
+                    buyer.WaitFor("暂无可分配的任务");
+
+                    long task = ActionTests.NewTask(merchant, 0, out model, out time);
+                    var data = (Dictionary<string, object>)buyer.WaitFor("成功匹配任务")["Data"];
+
+                    Assert.Equal((int)task, data["TaskID"]);
+                    Assert.Equal("Shop", data["ShopName"]);
+                    Assert.Equal(task + "-1", data["UTaskSN"]);
+                    Assert.Equal(buyerID, Convert.ToInt64(Db.Scalar("SELECT userid FROM zxjy_usertask WHERE id=?p0 AND taskid=?p1", data["UTaskID"], task)));
+                    Assert.Equal(4995m, Convert.ToDecimal(Db.Scalar("SELECT Money FROM zxjy_user WHERE id=?p0", merchant)));
+                    Assert.True(buyer.Closed.Wait(10000));
+                }
+            }
+        }
+
+        [Fact]
+        public void Timer_pays_finished_tasks_that_lack_their_commission()
+        {
+            string bank;
+            long merchant = ActionTests.NewUser(1), buyer = ActionTests.NewBuyer(10, out bank);
+            long ut = ActionTests.NewUserTask(buyer, merchant, 4);
+
+            typeof(UpdateImg.WebSocketBox).Assembly.GetType("UpdateImg.Program")
+                .GetMethod("DoNotPayTask_SendMoney", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+            Assert.Equal(4m, Convert.ToDecimal(Db.Scalar("SELECT increase FROM zxjy_cashlog WHERE userid=?p0 AND usertaskid=?p1 AND type='任务佣金'", buyer, ut)));
+            Assert.Equal(14m, Convert.ToDecimal(Db.Scalar("SELECT Money FROM zxjy_user WHERE id=?p0", buyer)));
+        }
+
+        [Fact]
+        public void Timer_freezes_a_merchant_with_an_unpaid_transfer_from_before_today()
+        {
+            long merchant = ActionTests.NewUser(1), paid = ActionTests.NewUser(1);
+            string sql = "INSERT INTO zxjy_transfercash(merchantid, transferstatus, addtime, money, ordersn, transferbank, transfername) " +
+                "VALUES (?p0, ?p1, UNIX_TIMESTAMP(NOW() - INTERVAL 1 DAY), 100, 'O1', 'Bank', 'Name')";
+            Db.Exec(sql, merchant, 1);
+            Db.Exec(sql, paid, 2);
+
+            Assert.True(User.Update_UserStatusToNotPayPrincipal(1).IsOK);
+
+            Assert.Equal(1, Convert.ToInt32(Db.Scalar("SELECT Status FROM zxjy_user WHERE id=?p0", merchant)));
+            Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT Status FROM zxjy_user WHERE id=?p0", paid)));
         }
     }
 }
