@@ -22,7 +22,7 @@ if ! mysqladmin ping >/dev/null 2>&1; then
   (mysqld_safe >/dev/null 2>&1 &)
   for i in $(seq 1 60); do mysqladmin ping >/dev/null 2>&1 && break; sleep 1; done
 fi
-redis-cli ping >/dev/null 2>&1 || redis-server --daemonize yes >/dev/null
+redis-cli ping >/dev/null 2>&1 || redis-server --daemonize yes --dir /tmp >/dev/null
 mysql <<'SQL'
 CREATE DATABASE IF NOT EXISTS updateimg CHARACTER SET utf8mb4;
 CREATE USER IF NOT EXISTS 'updateimg'@'localhost' IDENTIFIED BY 'updateimg';
