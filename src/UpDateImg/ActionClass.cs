@@ -543,6 +543,7 @@ namespace UpdateImg
             byte[] dataRep = new byte[1024];
             int startindex = streamRep.Read(dataRep, 0, dataRep.Length);
             string strRepResData = Encoding.UTF8.GetString(dataRep, 0, startindex);
+            htRep.Close();
             var repResData = Tools.PublicMethod._Jserialize.Deserialize<Hashtable>(strRepResData);
             if (Convert.ToBoolean(repResData["success"] ?? "false"))
             {

@@ -160,16 +160,16 @@ namespace UpDateImg.Tests
         }
 
         [Fact]
-        public void User_Recharge_Cancel_WritesTheReversal()
+        public void User_Recharge_Cancel_WritesTheReversal_ToTheCent()
         {
-            long user = NewUser(1, 50);
+            long user = NewUser(1, 250);
             string sn = Uniq("PAY");
-            Db.Exec("INSERT INTO zxjy_cashlog(type, remoney, increase, updatetime, userid, paySN, payProvider) VALUES ('后台充值', 80, 30, 11, ?p0, ?p1, 'bank')", user, sn);
+            Db.Exec("INSERT INTO zxjy_cashlog(type, remoney, increase, updatetime, userid, paySN, payProvider) VALUES ('后台充值', 349.25, 99.25, 11, ?p0, ?p1, 'bank')", user, sn);
 
-            AssertOK(Call("User_Recharge_Cancel", new { UserID = user, Money = -30, PaySN = sn, Remark = "mistake", optUserID = 9 }));
+            AssertOK(Call("User_Recharge_Cancel", new { UserID = user, Money = -99.25, PaySN = sn, Remark = "mistake", optUserID = 9 }));
 
-            Assert.Equal(-30m, Dec("SELECT increase FROM zxjy_cashlog WHERE paySN=?p0 AND updatetime=-11 AND payProvider='bank'", sn));
-            Assert.Equal(50m, Dec("SELECT Money FROM zxjy_user WHERE id=?p0", user));
+            Assert.Equal(-99.25m, Dec("SELECT increase FROM zxjy_cashlog WHERE paySN=?p0 AND updatetime=-11 AND payProvider='bank'", sn));
+            Assert.Equal(250.00m, Dec("SELECT Money FROM zxjy_user WHERE id=?p0", user));
         }
 
         [Fact]

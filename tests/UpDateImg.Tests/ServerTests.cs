@@ -32,11 +32,15 @@ namespace UpDateImg.Tests
         }
 
         [Fact]
-        public void Send_ShortMsg_hands_the_message_to_the_gateway()
+        public void Send_ShortMsg_hands_each_message_to_the_gateway()
         {
-            string answer = ServerFixture.Get("?ActionTag=Send_ShortMsg&Mobile=13800138000&Msg=" + Uri.EscapeDataString("验证码1234"));
-            Assert.Contains("\"IsOK\":true", answer);
-            Assert.Contains("13800138000\t验证码1234", File.ReadAllText(ServerFixture.SmsLog));
+            // Three in a row: the runtime allows two open connections to one host.
+            for (int i = 1; i <= 3; i++)
+            {
+                string answer = ServerFixture.Get("?ActionTag=Send_ShortMsg&Mobile=13800138000&Msg=" + Uri.EscapeDataString("验证码123" + i));
+                Assert.Contains("\"IsOK\":true", answer);
+                Assert.Contains("13800138000\t验证码123" + i, File.ReadAllText(ServerFixture.SmsLog));
+            }
         }
 
         [Fact]

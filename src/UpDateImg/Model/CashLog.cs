@@ -331,11 +331,11 @@ namespace UpdateImg.Model
         /// </summary>
         /// <param name="theUser">这条记录，关联到的用户</param>
         /// <returns>cashlog流水记录</returns>
-        public static int GetSumByUser(User theUser)
+        public static Double GetSumByUser(User theUser)
         {
             // SUM gives NULL when the user has no rows. The conversion then throws, and the catch
             // leaves 0.
-            int sumCount = 0;
+            Double sumCount = 0;
             var parms = new IDataParameter[]{ 
                 AccessDB_MySql.AddInParam("?userid", MySqlDbType2.Int32, 11, theUser.id) ,
 
@@ -346,9 +346,8 @@ namespace UpdateImg.Model
                 {
                     try
                     {
-                        // The sum is rounded to a whole number, halves to even: 12.5 gives 12 and
-                        // 13.5 gives 14.
-                        sumCount = Convert.ToInt32( reader[0]);
+                        // The sum keeps its cents.
+                        sumCount = Convert.ToDouble( reader[0]);
                     }
                     catch { }
                 }
