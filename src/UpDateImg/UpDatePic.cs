@@ -54,6 +54,8 @@ namespace UpDateImg
 
 			//初始化无参数初始化方法
 			InitializeComponent();
+			// Mono's DataGrid throws when it loses the focus with no data source: an empty table until the first scan.
+			this.dataGrid1.DataSource=new DataTable();
 
 			//更新网站列表
 

@@ -37,7 +37,9 @@ namespace UpDateImg.Tests
             Db.Exec("insert into ForderInf (forder_id,forder_road,forder_sumpin) values ('Fold',?p0,2)", Path.Combine(root, "a"));
             OnUi(() =>
             {
-                var form = new UpDatePic();
+                var main = new MainFrom();
+                main.Show();
+                var form = new UpDatePic { MdiParent = main };
                 form.Show();
                 Get<TextBox>(form, "txt_path").Text = root;
                 Call(form, "btn_PreUpData_Click", null, EventArgs.Empty);
@@ -46,7 +48,7 @@ namespace UpDateImg.Tests
                 Assert.False(Directory.Exists(Path.Combine(root, "b")) || Directory.Exists(Path.Combine(root, "c")));
                 Call(form, "btn_UpData_Click", null, EventArgs.Empty);
                 Assert.Equal("成功添加上传任务。可以继续添加！", Get<Label>(form, "lbl_msg").Text);
-                form.Close();
+                main.Close();
             });
             Assert.Equal(1L, Db.Scalar("select count(*) from TaskInf where forders=2 and files=5 and site_id=?p0 and channel_id=?p1 and state=0", site, channel));
             Assert.Equal(2L, Db.Scalar("select count(*) from ForderInf"));
