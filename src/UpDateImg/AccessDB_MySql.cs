@@ -61,9 +61,9 @@ namespace UpdateImg
             }
             catch (Exception exc)
             {
-                // A failure is only logged, and the caller gets an empty or partly filled set it
-                // cannot tell apart from no rows.
+                // A failure is logged and passed on, so the caller never takes it for no rows.
                 Loger.LogW(exc.StackTrace);
+                throw;
             }
             finally
             {
@@ -91,6 +91,7 @@ namespace UpdateImg
             catch (Exception exc)
             {
                 Loger.LogW(exc.StackTrace);
+                throw;
             }
             finally
             {
@@ -116,13 +117,14 @@ namespace UpdateImg
                 if (conn.State != ConnectionState.Open) conn.Open();
                 res = cmd.ExecuteReader();
                 // The reader is only valid inside the callback and is closed once it returns.
-                // Exceptions thrown by the callback are also caught and logged here.
+                // Exceptions thrown by the callback are also logged here and passed on.
                 callback(res);
                 res.Close();
             }
             catch (Exception exc)
             {
                 Loger.LogW(exc.Message + " ==> " + exc.StackTrace + "==>" + sql);
+                throw;
             }
             finally
             {

@@ -36,6 +36,9 @@ namespace UpdateImg
             var user = User.GetByID(ut.userid);
             if (user == null || user.Status==1)
                 return new Result(false, "无效的刷手或用户被停用");
+            //2.1、已支付过佣金的任务单不可重复结算
+            if (CashLog.GetByID(user, ut, "任务佣金") != null)
+                return new Result(false, "任务佣金已支付，不可重复结算");
 
             //3、操作刷手资金、积分
             rlt = user.Update_Money_Score(user.Money+ut.commission,user.Score + 10); //获取10个积分
@@ -103,12 +106,17 @@ namespace UpdateImg
             //2、验证刷手信息是否有效(启用状态)
             var user = User.GetByID(ut.userid);
             if (user == null) return new Result(false, "无效的刷手ID");
+            //2.1、只有已支付且未取消的佣金可以取消
+            if (CashLog.GetByID(user, ut, "任务佣金") == null || CashLog.GetByID(user, ut, "取消任务佣金") != null)
+                return new Result(false, "任务佣金未支付或已取消");
 
             //3、操作刷手资金、积分
             rlt = user.Update_Money_Score(user.Money - ut.commission, user.Score - 10); //扣回10个积分
             if (!rlt.IsOK) return new Result(false, "刷手的余额及积分无法更新");
             //3.1、同步资金积分日志
             rlt = CashLog.Insert(user, ut, "取消任务佣金", ut.commission*-1, "取消完成任务获取");
+            //3.2、冲回平台支出资金
+            rlt = CashLog.Insert_SYS(ut, "平台佣金", ut.commission, "取消支付刷手任务佣金");
             //3.3、积分同步日志
             rlt = ScoreLog.Insert(user, -10, "取消完成任务获得积分"); //扣回10个积分
 
@@ -124,6 +132,7 @@ namespace UpdateImg
                     fxc = fxc * -1;
                     rlt = pUser.Update_Money_Score(pUser.Money + fxc, pUser.Score);
                     rlt = Model.CashLog.Insert(pUser, ut, "取消任务推广佣金", fxc, "取消推广人员完成任务返现");
+                    rlt = Model.CashLog.Insert_SYS(ut, "平台佣金", fxc * -1, "取消支付刷手推广佣金");
                 }
             }
 
@@ -140,6 +149,7 @@ namespace UpdateImg
                     sellfxc = sellfxc * -1;
                     rlt = sellerp.Update_Money_Score(sellerp.Money + sellfxc, sellerp.Score);
                     rlt = Model.CashLog.Insert(sellerp, ut, "取消任务推广佣金", sellfxc, "取消推广商家完成发布任务获得");
+                    rlt = Model.CashLog.Insert_SYS(ut, "平台佣金", sellfxc * -1, "取消支付商家推广佣金");
                 }
             }
            
@@ -535,15 +545,13 @@ namespace UpdateImg
 
             Result rlt = Result.NONE;
             //跳转短信
-            Uri mUrl = new Uri(string.Format("http://{4}/Sms/Send?account={0}&password={1}&content={2}&phones={3}", new object[] { "YOUR_SMS_ACCOUNT", "YOUR_SMS_PASSWORD", Msg + "", userMobile + "", System.Configuration.ConfigurationManager.AppSettings["SmsGateway_Host"] }));
+            Uri mUrl = new Uri(string.Format("http://{4}/Sms/Send?account={0}&password={1}&content={2}&phones={3}", new object[] { "YOUR_SMS_ACCOUNT", "YOUR_SMS_PASSWORD", Uri.EscapeDataString(Msg), Uri.EscapeDataString(userMobile), System.Configuration.ConfigurationManager.AppSettings["SmsGateway_Host"] }));
             WebRequest wbRequests = WebRequest.CreateDefault(mUrl);
             wbRequests.Method = "GET";
-            var htRep = wbRequests.GetResponse();
-            var streamRep = htRep.GetResponseStream();
-            byte[] dataRep = new byte[1024];
-            int startindex = streamRep.Read(dataRep, 0, dataRep.Length);
-            string strRepResData = Encoding.UTF8.GetString(dataRep, 0, startindex);
-            htRep.Close();
+            string strRepResData;
+            using (var htRep = wbRequests.GetResponse())
+            using (var streamRep = new System.IO.StreamReader(htRep.GetResponseStream(), Encoding.UTF8))
+                strRepResData = streamRep.ReadToEnd();
             var repResData = Tools.PublicMethod._Jserialize.Deserialize<Hashtable>(strRepResData);
             if (Convert.ToBoolean(repResData["success"] ?? "false"))
             {

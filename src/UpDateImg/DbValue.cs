@@ -157,11 +157,11 @@ namespace UpdateImg
             {
                 double n;
                 if (double.TryParse(obj.ToString(), out n)) return n;
-                else return 0.0;
+                else return null;
             }
             else
             {
-                return 0.0;
+                return null;
             }
         }
 

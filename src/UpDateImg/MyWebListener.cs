@@ -5,6 +5,7 @@ using System.Configuration;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using Tools;
 using UpdateImg;
 
@@ -83,10 +84,11 @@ namespace UpdateImg
             var request = context.Request;
             try
             {
-                _LineUpCount++;
+                Interlocked.Increment(ref _LineUpCount);
                 Console.WriteLine("###>{0}=>{1}\r\n=>请求数:{2}=>用户数:{3}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), request.Url.ToString(), _LineUpCount, _ListUserID.Count);
 
-                var result = RedisClient.Set<int>("LineUpCount", _LineUpCount);
+                bool result;
+                lock (_RedisClient) result = RedisClient.Set<int>("LineUpCount", _LineUpCount);
 
                 string taskid = request.QueryString["TaskID"] ?? string.Empty;
 
@@ -159,7 +161,7 @@ namespace UpdateImg
                     }
 
                     UserSessionInfo thisUserSessionInfo = null;
-                    lock (UserSessionInfo.__Map)
+                    lock (_ListUserID)
                     {
                         if (_ListUserID.Contains(uid))
                             _ListUserID.Remove(uid);
@@ -173,8 +175,9 @@ namespace UpdateImg
 
                 response.Close();
             }
-            catch (HttpListenerException)
+            catch (HttpListenerException ex)
             {
+                Loger.LogW(ex);
             }
             catch (Exception ex)
             {
@@ -182,7 +185,8 @@ namespace UpdateImg
             }
             finally
             {
-                _LineUpCount--;
+                Interlocked.Decrement(ref _LineUpCount);
+                response.Close();
             }
         }
         #endregion

@@ -171,8 +171,9 @@ SELECT usertaskid FROM lorbetor_cashlog WHERE  type='任务佣金' AND increase 
                 }
                 return bitmap;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Loger.LogW(ex);
                 return null;
             }
         }
@@ -180,8 +181,8 @@ SELECT usertaskid FROM lorbetor_cashlog WHERE  type='任务佣金' AND increase 
         public static System.Drawing.Image GetReducedImage(string sourceImgFile, int width, int height)
         {
             if (!File.Exists(sourceImgFile)) return null;
-            System.Drawing.Image sourceImg = System.Drawing.Image.FromFile(sourceImgFile);
-            return GetReducedImage(sourceImg, width, height);
+            using (System.Drawing.Image sourceImg = System.Drawing.Image.FromFile(sourceImgFile))
+                return GetReducedImage(sourceImg, width, height);
         }
 
         public static System.Drawing.Image GetReducedImage(string sourceImgFile, float proportionNum)
@@ -189,12 +190,13 @@ SELECT usertaskid FROM lorbetor_cashlog WHERE  type='任务佣金' AND increase 
             if (proportionNum <= 0 || proportionNum >= 1) return null;
 
             if (!File.Exists(sourceImgFile)) return null;
-            System.Drawing.Image sourceImg = System.Drawing.Image.FromFile(sourceImgFile);
+            using (System.Drawing.Image sourceImg = System.Drawing.Image.FromFile(sourceImgFile))
+            {
+                int width = Convert.ToInt32(sourceImg.Size.Width * proportionNum);
+                int height = Convert.ToInt32(sourceImg.Size.Height * proportionNum);
 
-            int width = Convert.ToInt32(sourceImg.Size.Width * proportionNum);
-            int height = Convert.ToInt32(sourceImg.Size.Height * proportionNum);
-
-            return GetReducedImage(sourceImg, width, height);
+                return GetReducedImage(sourceImg, width, height);
+            }
         }
 
         #endregion

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UpdateImg;
 using UpdateImg.Model;
 
@@ -12,6 +13,7 @@ namespace UpdateImg
 
         public static TD_User _Top = null;
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void Add_User(int userID)
         {
             if (_Top == null)
@@ -47,7 +49,10 @@ namespace UpdateImg
 
             TD_Task tempTask = new TD_Task(taskID);
 
-            _Top.Tasks.Enqueue(tempTask);
+            lock (LOCKER)
+            {
+                if (_Top != null) _Top.Tasks.Enqueue(tempTask);
+            }
         }
 
 
@@ -166,7 +171,7 @@ namespace UpdateImg
                 user._Parent = this;
                 _Childer = user;
 
-                Start_Doing();
+                user.Start_Doing();
 
                 return user;
             }
@@ -176,6 +181,10 @@ namespace UpdateImg
         {
             lock (TD_Main.LOCKER)
             {
+                if (TD_Main._Top == this)
+                {
+                    TD_Main._Top = _Childer;
+                }
                 if (_Parent != null)
                 {
                     _Parent._Childer = _Childer;
@@ -217,7 +226,11 @@ namespace UpdateImg
                     }
                     else
                     {
-                        TD_Task atask = Tasks.Dequeue();
+                        TD_Task atask;
+                        lock (TD_Main.LOCKER)
+                        {
+                            atask = Tasks.Dequeue();
+                        }
                         if (atask == null)
                         {
                             System.Threading.Thread.Sleep(1000);

@@ -42,6 +42,7 @@ namespace UpdateImg
             if (!int.TryParse(this.Context.QueryString["UserID"], out _userid))
             {
                 this.Context.WebSocket.Close();
+                return;
             }
 
             User user = User.GetByID(_userid);

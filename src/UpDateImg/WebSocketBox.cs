@@ -48,7 +48,12 @@ namespace UpdateImg
                     Console.WriteLine("异常===>WebSocketServiceHost为null，无法进行任务处理");
                     return;
                 }
-                DoWorking(wsHost);
+                // A database error ends the pass, not the loop: it is logged and the loop starts again.
+                while (true)
+                {
+                    try { DoWorking(wsHost); return; }
+                    catch (Exception ex) { Loger.LogW(ex); Thread.Sleep(10000); }
+                }
             }, _TheWebSocketBox.WebSocketServices[WebPathTag]);
         }
         /// <summary>
@@ -91,6 +96,7 @@ namespace UpdateImg
                     if (DateTime.Now > _SendMsgTime.AddMinutes(3))
                     {
                         SendMsg_All_User(new Result(false, "暂无可分配的任务", 0, 0), wsHost);
+                        _SendMsgTime = DateTime.Now;
                     }
                     // The wait grows with the number of sessions, e.g. 4 sessions wait 4 seconds.
                     Thread.Sleep(1000 * wsHost.Sessions.Count);

@@ -129,6 +129,10 @@ namespace UpDateImg.Tests
             Assert.Equal(10L, Num("SELECT score_now FROM zxjy_scorelog WHERE userid=?p0", buyer));
             Assert.Equal(100m, Dec("SELECT money FROM zxjy_transfercash WHERE usertaskid=?p0 AND merchantid=?p1", ut, merchant));
             Assert.Equal("200.00", Db.Scalar("SELECT orderprice FROM zxjy_usertask WHERE id=?p0", ut));
+
+            AssertRefused(Call("SendMoney&UserTaskID=" + ut), "不可重复结算");
+            Assert.Equal(14m, Dec("SELECT Money FROM zxjy_user WHERE id=?p0", buyer));
+            Assert.Equal(10L, Num("SELECT Score FROM zxjy_user WHERE id=?p0", buyer));
         }
 
         [Fact]
@@ -145,6 +149,10 @@ namespace UpDateImg.Tests
             Assert.Equal(10m, Dec("SELECT Money FROM zxjy_user WHERE id=?p0", buyer));
             Assert.Equal(0L, Num("SELECT Score FROM zxjy_user WHERE id=?p0", buyer));
             Assert.Equal(0L, Num("SELECT score_now FROM zxjy_scorelog WHERE userid=?p0 ORDER BY id DESC LIMIT 1", buyer));
+            Assert.Equal(0m, Dec("SELECT SUM(increase) FROM zxjy_cashlog WHERE userid=-1 AND usertaskid=?p0", ut));
+
+            AssertRefused(Call("Un_SendMoney&UserTaskID=" + ut), "未支付或已取消");
+            Assert.Equal(10m, Dec("SELECT Money FROM zxjy_user WHERE id=?p0", buyer));
         }
 
         [Fact]
@@ -204,6 +212,8 @@ namespace UpDateImg.Tests
         {
             long merchant = NewUser(1, 100), buyer = NewUser(0);
             long ut = NewUserTask(buyer, merchant, 4);
+            // An action that throws still gets its (empty) answer.
+            Assert.Equal("", ServerFixture.Get("?ActionTag=Publish_TaskEvaluateInfo", "{\"UserTaskID\":" + ut + ",\"IsByImg\":\"yes\",\"Content\":\"c\",\"ImgContent\":\"\"}"));
 
             AssertOK(Call("Publish_TaskEvaluateInfo", new { UserTaskID = ut, IsByImg = true, Content = "nice", ImgContent = "a.jpg" }));
 

@@ -41,6 +41,9 @@ namespace UpDateImg.Tests
                 Assert.Contains("\"IsOK\":true", answer);
                 Assert.Contains("13800138000\t验证码123" + i, File.ReadAllText(ServerFixture.SmsLog));
             }
+            // The text goes to the gateway whole, its & and = included.
+            Assert.Contains("\"IsOK\":true", ServerFixture.Get("?ActionTag=Send_ShortMsg&Mobile=13800138000&Msg=" + Uri.EscapeDataString("A&phones=1&B=2")));
+            Assert.Contains("13800138000\tA&phones=1&B=2", File.ReadAllText(ServerFixture.SmsLog));
         }
 
         [Fact]
@@ -89,10 +92,12 @@ namespace UpDateImg.Tests
             using (var first = new Buyer("UserID=" + buyerID))
             {
                 first.WaitFor("暂无可分配的任务");
+                // The "no task" broadcast goes out at most once every 3 minutes.
+                Thread.Sleep(3000);
+                Assert.DoesNotContain(first.Messages, m => m.Contains("暂无可分配的任务"));
                 using (var buyer = new Buyer("UserID=" + buyerID + "&TaskPrice=500"))
                 {
                     Assert.True(first.Closed.Wait(10000));
-                    buyer.WaitFor("暂无可分配的任务");
 
                     long task = ActionTests.NewTask(merchant, 0, out model, out time);
                     var data = (Dictionary<string, object>)buyer.WaitFor("成功匹配任务")["Data"];

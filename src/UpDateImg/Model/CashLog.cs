@@ -203,6 +203,7 @@ namespace UpdateImg.Model
         /// 给指定的提现申请，提现失败开关，提现成功开关
         /// </summary>
         static readonly string SQL_GetByProID = "SELECT * FROM zxjy_cashlog WHERE updatetime=?updatetime AND proid=?proid  ;";
+        static readonly string SQL_GetByProID_User = "SELECT * FROM zxjy_cashlog WHERE updatetime=?updatetime AND proid=?proid AND userid=?userid ;";
         /// <summary>
         /// 使用类型为20的流水记录
         /// </summary>
@@ -283,17 +284,19 @@ namespace UpdateImg.Model
         /// </summary>
         /// <param name="proid"></param>
         /// <param name="updateType">这个值为20，是为了获取提现申请成功的uodatetime=20</param>
+        /// <param name="userID">given, only this user's row is looked for</param>
         /// <returns></returns>
-        public static CashLog GetByProID(int proid, int updateType)
+        public static CashLog GetByProID(int proid, int updateType, int? userID = null)
         {
             // proid is paired with a kind code, so one proid can hold one row of each kind without
             // the checks below clashing.
             CashLog theInfo = null;
             var parms = new IDataParameter[]{ 
                  AccessDB_MySql.AddInParam("?updatetime", MySqlDbType2.Int32, 11, updateType) ,
-                AccessDB_MySql.AddInParam("?proid", MySqlDbType2.Int32, 11, proid) 
+                AccessDB_MySql.AddInParam("?proid", MySqlDbType2.Int32, 11, proid) ,
+                AccessDB_MySql.AddInParam("?userid", MySqlDbType2.Int32, 11, userID ?? 0)
                  };
-            AccessDB_MySql.ME.SelectReader(SQL_GetByProID, parms, reader =>
+            AccessDB_MySql.ME.SelectReader(userID == null ? SQL_GetByProID : SQL_GetByProID_User, parms, reader =>
             {
                 if (reader.Read())
                 {
@@ -617,10 +620,9 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
             // The commission is booked to the seller of the evaluation.
             User theUser = User.GetByID(theTaskEvaluate.sellerid);
             if (theUser == null) return new Tools.Result(false, "商家用户信息不存在");
-            // The check looks only at proid and kind 30, not at the user. A row from
-            // Insert_TaskEvaluate2 for the same evaluation therefore also makes this method
-            // refuse.
-            var log = GetByProID(theTaskEvaluate.id, 30);
+            // The check looks at proid, kind 30 and the seller, so the buyer's row from
+            // Insert_TaskEvaluate2 for the same evaluation does not make this method refuse.
+            var log = GetByProID(theTaskEvaluate.id, 30, theUser.id);
             if (log != null) return new Tools.Result(false, "任务评价佣金已存在不可重复提交");
             Double beforeMoney = GetSumByUser(theUser);
             Double changeMoney = beforeMoney + increase;

@@ -51,10 +51,13 @@ namespace UpdateImg.Model
         /// </summary>
         public static object Get(String key)
         {
-            if (_MapCache.ContainsKey(key))
+            lock (_MapCache)
             {
-                CachPack pack = _MapCache[key];
-                if (pack.OutTime >= DateTime.Now) return pack.Info;
+                if (_MapCache.ContainsKey(key))
+                {
+                    CachPack pack = _MapCache[key];
+                    if (pack.OutTime >= DateTime.Now) return pack.Info;
+                }
             }
 
             return null;

@@ -248,9 +248,10 @@ VALUES (   ?money , 0 , ?bankaccount, UNIX_TIMESTAMP(NOW()), '待确认', ?useri
                 if ((theLog != null) && ((theLog.increase + theOutCashInfo.money) == 0))
                 {
                     var rsUpdate = CashLog.Insert_OutCach(theOutCashInfo, "提现", theOutCashInfo.money, "返还已撤消的佣金提现");
+                    if (!rsUpdate.IsOK) return rsUpdate;
                 }
             }
-            // The delete result is returned whatever the refund write does.
+            // A failed refund write is returned; otherwise the delete result.
             return rs;
         }
         #endregion

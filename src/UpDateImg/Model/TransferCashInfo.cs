@@ -9,7 +9,7 @@ namespace UpdateImg.Model
     public class TransferCashInfo : ICloneable
     {
         private static readonly string SQL_GetByID = "SELECT * FROM zxjy_transfercash WHERE id=?id";
-        private static readonly string SQL_GetByID_CK = "SELECT Count(1) FROM zxjy_transfercash WHERE merchantid=?merchantid And usertaskid=?usertaskid And bankid=?bankid";
+        private static readonly string SQL_GetByID_CK = "SELECT Count(1) FROM zxjy_transfercash WHERE merchantid=?merchantid And usertaskid=?usertaskid";
 
         private static readonly string SQL_Insert = @"
 INSERT INTO zxjy_transfercash(
@@ -190,7 +190,7 @@ bankid, truename,   ordersn
         }
 
         /// <summary>
-        /// Returns the number of matching requests, not an id. It is 0 when no row is read, so any
+        /// Returns the number of requests for this merchant and user task, not an id. It is 0 when no row is read, so any
         /// value above 0 means a request already exists.
         /// </summary>
         public static int GetByID_CK(UserTask theUserTask, BankListInfo theBank)
@@ -216,8 +216,8 @@ bankid, truename,   ordersn
             // The task model is only checked for existence and is not used afterwards.
             TaskModelInfo theTaskModel = TaskModelInfo.GetByID(theUserTask.taskmodelid);
             if (theTaskModel == null) return new Result(false, "无效的任务详情对象或信息不存在");
-            // The duplicate check matches merchant, user task and the bank account just found. A
-            // request for the same task under a different bank id is not counted here.
+            // The duplicate check matches merchant and user task, whatever bank account the request
+            // went to.
             if (GetByID_CK(theUserTask, theBank) > 0) return new Result(false, "该任务的本金申请已存在，不可重复申请");
             // money is bound as a Double from the task's order price, while the model holds it as
             // a string read back from the column.

@@ -13,7 +13,7 @@ namespace UpdateImg.Model
 
         private static string SQL_Update_OrderPice = "UPDATE zxjy_usertask A LEFT JOIN zxjy_taskmodel B ON A.taskmodelid= b.id " +
             " SET A.orderprice = B.price * B.auction   WHERE A.id=?userTaskid";
-        private static string SQL_Update_TaskEvaluate = "UPDATE zxjy_usertask SET status=5 ,showpicbtn=?showpicbtn  WHERE id=?id ;";
+        private static string SQL_Update_TaskEvaluate = "UPDATE zxjy_usertask SET status=?status ,showpicbtn=?showpicbtn  WHERE id=?id ;";
         /// <summary>
         /// Instances come from PrepareModel, so each object reflects a database row.
         /// </summary>
@@ -418,10 +418,11 @@ UPDATE zxjy_tasktime SET takenumber= takenumber+1 WHERE id=?timeid ; ";
                 // same amount. The commission argument is only what gets stored on the row.
                 result = CashLog.Insert(theMerchant, retInfo, "任务佣金",theModel.commission*-1, "扣除商家的刷手任务佣金费用");
                 //平台佣金添加
-                result = CashLog.Insert_SYS(retInfo, "平台佣金", theModel.commission, "收取刷手接任务佣金");
+                if (result.IsOK) result = CashLog.Insert_SYS(retInfo, "平台佣金", theModel.commission, "收取刷手接任务佣金");
 
 
             }
+            if (!result.IsOK) return result;
 
             return new Result(true, string.Empty, retInfo);
         }
@@ -448,6 +449,7 @@ UPDATE zxjy_tasktime SET takenumber= takenumber-1 WHERE id=?timeid ; ";
                 AccessDB_MySql.AddInParam("?userTaskid",  MySqlDbType2.Int32, 11, theUserTask.id ) ,
             };
                 Result ss;
+                Result r = Result.OK;
                 ss = AccessDB_MySql.ME.Execute(SQL_Delete, parms, false);
                 if (ss.IsOK)
                 {
@@ -457,16 +459,16 @@ UPDATE zxjy_tasktime SET takenumber= takenumber-1 WHERE id=?timeid ; ";
                     {
                         // The refund mirrors Insert: the merchant is credited and the platform
                         // debited by the model's current commission.
-                        var r = CashLog.Insert(merchantInfo, theUserTask, "返还佣金", theTaskModel.commission, "刷手放弃任务返还佣金-SYS");
+                        r = CashLog.Insert(merchantInfo, theUserTask, "返还佣金", theTaskModel.commission, "刷手放弃任务返还佣金-SYS");
                         //平台佣金添加
-                        r = CashLog.Insert_SYS(theUserTask, "平台佣金", theTaskModel.commission * -1, "返还刷手放弃任务佣金");
+                        if (r.IsOK) r = CashLog.Insert_SYS(theUserTask, "平台佣金", theTaskModel.commission * -1, "返还刷手放弃任务佣金");
                     }
 
                     TaskInfo taskInfo = TaskInfo.GetByID(theUserTask.taskid);
 
                     // The counters are only decremented while the task's qrnumber is above zero,
-                    // so they are not driven negative from here.
-                    if (taskInfo == null || taskInfo.qrnumber <= 0) return new Result(false, "任务数已为0,不可为负数");
+                    // so they are not driven negative from here; the delete and refund stand.
+                    if (taskInfo == null || taskInfo.qrnumber <= 0) return r.IsOK ? ss : r;
 
                     parms = new IDataParameter[] {
                         AccessDB_MySql.AddInParam("?taskid",  MySqlDbType2.Int32, 11, theUserTask.taskid),
@@ -475,7 +477,8 @@ UPDATE zxjy_tasktime SET takenumber= takenumber-1 WHERE id=?timeid ; ";
                     };
                     ss = AccessDB_MySql.Execute_More(SQL_Reduce_TaskNumber, parms, false);
                 }
-                return ss;
+                // A failed refund write is returned before the delete's result.
+                return r.IsOK ? ss : r;
             }//lock
         }
 
