@@ -57,8 +57,9 @@ namespace UpDateImg
         private void BandCbb(ICommonDAO dao)
         {
             // Lists only tasks below state 2. State 1 (started) sorts before 0, then by task id.
-            // The LEFT JOINs keep tasks that have no matching site or channel row.
-            dao.CommandText = @"SELECT TaskInf.task_id,TaskInf.task_id+'|'+SiteInf.site_name+'|'+ChannelInf.channel_name as name
+            // The LEFT JOINs keep tasks that have no matching site or channel row; a missing
+            // name is shown empty, as joining a null would blank the whole label.
+            dao.CommandText = @"SELECT TaskInf.task_id,TaskInf.task_id+'|'+COALESCE(SiteInf.site_name,'')+'|'+COALESCE(ChannelInf.channel_name,'') as name
 FROM (TaskInf LEFT JOIN ChannelInf ON TaskInf.channel_id = ChannelInf.channel_id) LEFT JOIN SiteInf ON TaskInf.site_id = SiteInf.site_id
 WHERE TaskInf.state<2 ORDER BY TaskInf.state DESC , TaskInf.task_id;";
             System.Data.DataTable dt = dao.GetTable();

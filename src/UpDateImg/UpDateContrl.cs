@@ -170,19 +170,22 @@ WHERE (((UpDateInf.task_id)='" + SqlText(taskNumber) + "' and UpDateInf.state<2)
                             {
                                 string aaaa = dirs[t].Extension;
                                 // Extension includes the leading dot, which Substring(1) drops.
-                                // Local files with no extension, or one not in the list, are
-                                // deleted from disk.
-                                if (aaaa == "" || "jpeg|JPEG|jpg|JPG|GIF|gif|BMP|bmp".IndexOf(aaaa.Substring(1))<0)
+                                // Local files with no extension, or one that is not a whole name
+                                // of the list in any case, are deleted from disk.
+                                if (aaaa == "" || "|jpeg|JPEG|jpg|JPG|GIF|gif|BMP|bmp|".IndexOf("|" + aaaa.Substring(1).ToLowerInvariant() + "|")<0)
                                 {
                                     dirs[t].Delete(); ;
                                 }
                             }
                             nowLength = dir.GetFiles().Length;
                             // Still differs after deleting: the stored count is updated and this
-                            // folder restarts from its first file.
+                            // folder restarts from its first file, so its stored sent count is
+                            // reset too, which a started folder reads below.
                             if (nowLength.ToString() != fileLength)
                             {
                                 dao.CommandText = "update ForderInf set forder_sumpin=" + new DirectoryInfo(dt.Rows[i][0].ToString()).GetFiles().Length + " where forder_id=(select forder_id from UpDateInf where id=" + dt.Rows[i]["id"].ToString() + ")";
+                                dao.RunSql();
+                                dao.CommandText = "update UpDateInf set updata_number=0 where id=" + dt.Rows[i]["id"].ToString();
                                 dao.RunSql();
                                 UpdataFiles = 0;//意味着要从首文件开始上载
                             }
@@ -292,8 +295,8 @@ WHERE (((UpDateInf.task_id)='" + SqlText(taskNumber) + "' and UpDateInf.state<2)
                     mf.p_now.Text = dt.Rows[i]["forder_road"].ToString();
                     mf.p_ip.Text = "主机："+ftp.RemoteHost;
 
-                    // Set just before the upload so that zhanting saves progress only while a
-                    // folder is in flight.
+                    // Set just before the upload and cleared once the folder is done, so that
+                    // zhanting saves progress only while a folder is in flight.
                     ForderId = dt.Rows[i]["id"].ToString();
                     //开始文件夹循环
                     ftp.PutFolder(dt.Rows[i][0].ToString(), UpdataFiles, mf.p_files,Rand);
@@ -302,6 +305,7 @@ WHERE (((UpDateInf.task_id)='" + SqlText(taskNumber) + "' and UpDateInf.state<2)
                     dao.CommandText = "update UpDateInf set state=2,update_finTime='" + DateTime.Now.Date + "' where id=" + dt.Rows[i][1].ToString();
                     dao.RunSql();
                     dao.Close();
+                    ForderId = "-1";
                     UpdataForders++;
                     // Rows are ordered by state and id, not by server. So the connection is
                     // switched whenever the next row's host differs.
@@ -370,10 +374,21 @@ WHERE (((UpDateInf.task_id)='" + SqlText(taskNumber) + "' and UpDateInf.state<2)
         }
         /// <summary>
         /// When this runs on the worker thread, Abort throws right there, so nothing after it runs
-        /// on that path. The ThreadAbortException is caught in ThreadFunc.
+        /// on that path. The ThreadAbortException is caught in ThreadFunc. From the UI thread the
+        /// worker is ended first, so it no longer uses ftp and dao; a paused one is resumed first,
+        /// as Abort on a suspended thread throws.
         /// </summary>
         private void SetTheardStop()
         {
+            if (thread != Thread.CurrentThread)
+            {
+                if (IsPause)
+                {
+                    thread.Resume();
+                }
+                thread.Abort();
+                thread.Join();
+            }
             IsUpData = false;
             IsPause = false;
             ftp.DisConnect();
@@ -395,9 +410,11 @@ WHERE (((UpDateInf.task_id)='" + SqlText(taskNumber) + "' and UpDateInf.state<2)
         {
             // Keeps state 1 and saves p_files.ToolTipText as updata_number, so a later run resumes
             // at that file. The text goes into the SQL unquoted, so it must be a number. ForderId
-            // "-1" means no folder is in flight, and nothing is saved.
+            // "-1" means no folder is in flight, and nothing is saved. It uses a connection of its
+            // own, as the worker may be using the form's dao at the same time.
             if (ForderId != "-1")
             {
+                ICommonDAO dao = DataFactory.GetDao();
                 try
                 {
                     dao.Open();

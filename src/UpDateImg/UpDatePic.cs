@@ -452,8 +452,9 @@ namespace UpDateImg
 				{
 					string temp=dir.GetFiles()[i].Extension;
 					// The empty check guards Substring(1), which drops the leading dot, against
-					// files with no extension.
-					if(temp!="" &&  "jpeg|JPEG|jpg|JPG|GIF|gif|BMP|bmp".IndexOf(temp.Substring(1))>-1)
+					// files with no extension. The extension must be a whole name of the list, in
+					// any case.
+					if(temp!="" &&  "|jpeg|JPEG|jpg|JPG|GIF|gif|BMP|bmp|".IndexOf("|"+temp.Substring(1).ToLowerInvariant()+"|")>-1)
 					{
 						picCount++;
 					}

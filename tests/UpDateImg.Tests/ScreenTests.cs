@@ -29,7 +29,8 @@ namespace UpDateImg.Tests
         {
             string root = TempDir();
             int site = Site("site1"), ftp = Ftp(site, "ftp1"), channel = (int)Db.Exec("insert into ChannelInf (site_id,channel_name,channel_url) values (?p0,'ch1','u')", site);
-            Files(Path.Combine(root, "a"), "1.jpg", "2.JPG", "note.txt");
+            // 4.Jpg is a picture; 5.pg is not, though "pg" is part of a picture extension.
+            Files(Path.Combine(root, "a"), "1.jpg", "2.JPG", "note.txt", "4.Jpg", "5.pg");
             Files(Path.Combine(root, "b"), "readme.txt");
             Directory.CreateDirectory(Path.Combine(root, "c"));
             Files(Path.Combine(root, "d", "e"), "3.gif");
@@ -43,14 +44,15 @@ namespace UpDateImg.Tests
                 form.Show();
                 Get<TextBox>(form, "txt_path").Text = root;
                 Call(form, "btn_PreUpData_Click", null, EventArgs.Empty);
-                Assert.Equal("包含有图片的文件夹2个,文件5个,删除2个非图片文件,删除空文件夹2！", Get<Label>(form, "lbl_msg").Text);
-                Assert.False(File.Exists(Path.Combine(root, "a", "note.txt")));
+                Assert.Equal("包含有图片的文件夹2个,文件7个,删除3个非图片文件,删除空文件夹2！", Get<Label>(form, "lbl_msg").Text);
+                Assert.False(File.Exists(Path.Combine(root, "a", "note.txt")) || File.Exists(Path.Combine(root, "a", "5.pg")));
+                Assert.True(File.Exists(Path.Combine(root, "a", "4.Jpg")));
                 Assert.False(Directory.Exists(Path.Combine(root, "b")) || Directory.Exists(Path.Combine(root, "c")));
                 Call(form, "btn_UpData_Click", null, EventArgs.Empty);
                 Assert.Equal("成功添加上传任务。可以继续添加！", Get<Label>(form, "lbl_msg").Text);
                 main.Close();
             });
-            Assert.Equal(1L, Db.Scalar("select count(*) from TaskInf where forders=2 and files=5 and site_id=?p0 and channel_id=?p1 and state=0", site, channel));
+            Assert.Equal(1L, Db.Scalar("select count(*) from TaskInf where forders=2 and files=7 and site_id=?p0 and channel_id=?p1 and state=0", site, channel));
             Assert.Equal(2L, Db.Scalar("select count(*) from ForderInf"));
             Assert.Equal(2L, Db.Scalar("select count(*) from UpDateInf u join TaskInf t on t.task_id=u.task_id where u.server_id=?p0", ftp));
             Assert.Equal(".jpg", Db.Scalar("select lower(file_exten) from UpDateInf where forder_id='Fold'"));
