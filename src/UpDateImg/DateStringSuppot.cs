@@ -9,6 +9,8 @@ namespace UpDateImg
     public class DateStringSuppot
     {
         public static char[] rand = "C0qXp1ZwVA2oSe3DBi4FrGH5uJN6tKLPy7MaIlU8skYdjfTh9gRmzEnxWbcQv".ToCharArray();
+        // One generator for all calls: a new time-seeded one per call repeats the same suffix.
+        private static Random r = new Random();
 
         #region static method
         /// <summary>
@@ -75,11 +77,10 @@ namespace UpDateImg
         /// </summary>
         public static string getFilesName()
         {
-            Random r = new Random();
             string FileStr = DateStringSuppot.getSystemTimeStr();
             for (int i = 0; i < 10; i++)
             {
-                FileStr += rand[r.Next(rand.Length - 1)];
+                FileStr += rand[r.Next(rand.Length)];
             }
             return FileStr;
         }

@@ -235,7 +235,7 @@ namespace UpDateImg {
                 return false;
             }
             // A folder with no subfolders is refused. If every subfolder is later deleted, the
-            // chosen folder itself becomes a leaf and is judged by the same rule.
+            // chosen folder itself is still kept and not judged.
             if (info.GetDirectories().Length == 0) {
                 MessageBox.Show("文件夹目录下面没有包含文件夹！");
                 return false;
@@ -281,12 +281,12 @@ namespace UpDateImg {
                     this.GetDirectoryInfos(directories[i]);
                 }
                 // Re-read after the children, so a parent whose subfolders were all deleted
-                // becomes a leaf and is judged too. A dry run deletes nothing, so such parents are
-                // not counted there.
+                // becomes a leaf and is judged too, except the chosen folder. A dry run deletes
+                // nothing, so such parents are not counted there.
                 dir.Refresh();
                 directories = dir.GetDirectories();
             }
-            if (directories.Length == 0) {
+            if (directories.Length == 0 && dir.FullName != new DirectoryInfo(this.txt_adds.Text.Trim()).FullName) {
                 // Every file counts, not only pictures. With a minimum of 5, a leaf holding 4
                 // files is deleted, or only counted in a dry run.
                 if (dir.GetFiles().Length < this.setlength) {
@@ -296,11 +296,12 @@ namespace UpDateImg {
                     this.deleteforders++;
                 }
                 else {
-                    // At exactly the minimum, one file with an extension missing from the list
-                    // sends the folder for deletion. Either way it returns before the kept total.
+                    // At exactly the minimum, one file whose extension is absent or, in any case,
+                    // missing from the list sends the folder for deletion. Either way it returns
+                    // before the kept total.
                     if (dir.GetFiles().Length == this.setlength) {
                         for (int j = 0; j < dir.GetFiles().Length; j++) {
-                            if ("jpeg|JPEG|jpg|JPG|GIF|gif|BMP|bmp".IndexOf(dir.GetFiles()[j].Extension.Substring(1)) < 0) {
+                            if ("|jpeg|jpg|gif|bmp|".IndexOf("|" + dir.GetFiles()[j].Extension.TrimStart('.').ToLowerInvariant() + "|") < 0) {
                                 if (this.IsDele) {
                                     dir.Delete(true);
                                 }
@@ -333,10 +334,10 @@ namespace UpDateImg {
         }
 
         private void btn_select_Click(object sender, EventArgs e) {
-            // The dialog result is ignored, so cancelling writes back whatever path the dialog
-            // last held.
-            this.folderBrowserDialog1.ShowDialog();
-            this.txt_adds.Text = this.folderBrowserDialog1.SelectedPath;
+            // Cancelling keeps the path already in the box.
+            if (this.folderBrowserDialog1.ShowDialog() == DialogResult.OK) {
+                this.txt_adds.Text = this.folderBrowserDialog1.SelectedPath;
+            }
         }
 
         private void FileDetes_Closed(object sender, EventArgs e) {

@@ -27,9 +27,9 @@ namespace UpDateImg
         public static void MakeThumbnail(string originalImagePath, string thumbnailPath,
             int width, int height, string mode)
         {
-            // Image.FromFile keeps the source file locked until originalImage is disposed in the
-            // finally block.
-            System.Drawing.Image originalImage = System.Drawing.Image.FromFile(originalImagePath);
+            // Image.FromFile keeps the source file locked until originalImage is disposed, as the
+            // method returns or throws.
+            using System.Drawing.Image originalImage = System.Drawing.Image.FromFile(originalImagePath);
             int towidth = width;
             int toheight = height;
 
@@ -93,7 +93,6 @@ namespace UpDateImg
             }
             finally
             {
-                originalImage.Dispose();
                 bitmap.Dispose();
                 g.Dispose();
             }
@@ -107,15 +106,16 @@ namespace UpDateImg
         {
             // Removes the given pixel margins, then stamps the watermark; margins summing to the
             // full width or height give a size of zero or less and the Bitmap constructor throws.
-            Image oldImg = System.Drawing.Image.FromFile(oldImgPath);
+            // oldImg, img and g are disposed as the method returns or throws.
+            using Image oldImg = System.Drawing.Image.FromFile(oldImgPath);
 
             // Example: 1000x800 with left 10, rigth 20, top 30, bottom 40 gives 970x730, copied
             // from (10, 30).
             int newImgWidth = oldImg.Width - left - rigth;
             int newImgHeight = oldImg.Height - top - bottom;
 
-            Image img = new System.Drawing.Bitmap(newImgWidth, newImgHeight);
-            Graphics g = System.Drawing.Graphics.FromImage(img);
+            using Image img = new System.Drawing.Bitmap(newImgWidth, newImgHeight);
+            using Graphics g = System.Drawing.Graphics.FromImage(img);
 
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
             g.SmoothingMode = SmoothingMode.HighQuality;
@@ -152,12 +152,6 @@ namespace UpDateImg
             {
                 throw e;
             }
-            finally
-            {
-                oldImg.Dispose();
-                img.Dispose();
-                g.Dispose();
-            }
         }
         /// <summary>
         /// 返回处理之后的图片，而不是存放
@@ -167,13 +161,13 @@ namespace UpDateImg
         {
             // Same crop and watermark, but returns the bitmap instead of saving it; the caller
             // owns the result and must dispose it.
-            Image oldImg = System.Drawing.Image.FromFile(oldImgPath);
+            using Image oldImg = System.Drawing.Image.FromFile(oldImgPath);
 
             int newImgWidth = oldImg.Width - left - rigth;
             int newImgHeight = oldImg.Height - top - bottom;
 
             Image img = new System.Drawing.Bitmap(newImgWidth, newImgHeight);
-            Graphics g = System.Drawing.Graphics.FromImage(img);
+            using Graphics g = System.Drawing.Graphics.FromImage(img);
 
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
             g.SmoothingMode = SmoothingMode.HighQuality;
@@ -197,10 +191,8 @@ namespace UpDateImg
                 default:
                     break;
             }
-            // Disposing oldImg releases the lock on oldImgPath, while img stays live for the
-            // caller.
-            oldImg.Dispose();
-            g.Dispose();
+            // oldImg and g are disposed as the method returns or throws, which releases the lock on
+            // oldImgPath, while img stays live for the caller.
             return img;
         }
         #endregion

@@ -590,6 +590,13 @@ namespace UpDateImg
 				MessageBox.Show("批量处理多个文件夹的，所选目录下没有包含文件夹！");
 				return;
 			}
+			// Copies the control values into fields before the worker starts, and before the save
+			// folder is made, so a refused check leaves no folder behind; the worker reads only
+			// these fields, never the controls.
+			if(!CheckSet1())//检测是否选择水印图片等参数
+			{
+				return;
+			}
 			dirSave  = new DirectoryInfo(txt_savePath.Text.Trim());
 			// The save folder must be new so earlier results are never mixed in or overwritten.
 			if(dirSave.Exists)//文件夹已经存在，避免冲突
@@ -600,13 +607,6 @@ namespace UpDateImg
 			else
 			{
 				dirSave.Create();
-			}
-			
-			// Copies the control values into fields before the worker starts; the worker reads
-			// only these fields, never the controls.
-			if(!CheckSet1())//检测是否选择水印图片等参数
-			{
-				return;
 			}
 			//开始进行批量操作
 			thread = new  Thread(new ThreadStart(ThreadFunc));
@@ -658,9 +658,9 @@ namespace UpDateImg
 				DirTemp  = dirSave.CreateSubdirectory(dir.FullName.Substring(dirSelect.FullName.Length+1));
 				for(int i=0;i<dir.GetFiles().Length;i++)
 				{
-					// Extension without its leading dot is looked up in this list, so only the
-					// spellings listed here match.
-					if("jpeg|JPEG|jpg|JPG|GIF|gif|BMP|bmp".IndexOf(dir.GetFiles()[i].Extension.Substring(1))>=0)
+					// Extension without its leading dot, in any case, must be a whole name in this
+					// list; files without one are passed over.
+					if("|jpeg|jpg|gif|bmp|".IndexOf("|"+dir.GetFiles()[i].Extension.TrimStart('.').ToLowerInvariant()+"|")>=0)
 					{//执行加水印和剪切
 					    ImgProcess.CutAndAddWave(dir.GetFiles()[i].FullName,Path.Combine(DirTemp.FullName,dir.GetFiles()[i].Name),left,right,top,bottom,waveType,_x,_y);
 						
@@ -699,6 +699,12 @@ namespace UpDateImg
 		#region 操作
 		private bool CheckSet1()//检测设置的
 		{
+			// While a batch runs its worker reads the fields and the watermark set here, so
+			// nothing is changed until it ends.
+			if(thread!=null&&thread.IsAlive)
+			{
+				return false;
+			}
 			if(checkBox_wave.Checked&&txt_wavePath.Text=="还没有选择水印图片！")
 			{
 				MessageBox.Show("还没有选择水印图片，请选择！");
@@ -730,7 +736,9 @@ namespace UpDateImg
 			if(waveType>0)
 			{
 				// The watermark file is reloaded into ImgProcess on every successful check,
-				// including each preview refresh.
+				// including each preview refresh; the previous one is released.
+				if(ImgProcess.waveImg!=null)
+					ImgProcess.waveImg.Dispose();
 				ImgProcess.waveImg = Image.FromFile(txt_wavePath.Text);
 				ImgProcess.waveWidth = ImgProcess.waveImg.Width;
 				ImgProcess.waveHeight = ImgProcess.waveImg.Height;
@@ -774,7 +782,10 @@ namespace UpDateImg
 				{
 					return;
 				}
+				Image old = pictureBox1.Image;
 				pictureBox1.Image = ImgProcess.getCutAndAddWave(ProViewImgPath,left,right,top,bottom,waveType,_x,_y);
+				if(old!=null)
+					old.Dispose();
 				panel_img.AutoScrollMinSize = new Size(pictureBox1.Image.Width,pictureBox1.Image.Height);
 			
 		}

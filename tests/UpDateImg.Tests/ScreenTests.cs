@@ -170,6 +170,14 @@ namespace UpDateImg.Tests
                     Assert.Equal(1, Get<int>(form, "deleteforders"));
                     Assert.Equal(!real, Directory.Exists(Path.Combine(root, "b")));
                 }
+                // A leaf at the minimum with a file lacking an extension goes; the chosen folder,
+                // left without subfolders or files, stays.
+                string lone = TempDir();
+                Files(Path.Combine(lone, "x"), "1.jpg", "2.jpg", "3.jpg", "4.jpg", "5");
+                Get<TextBox>(form, "txt_adds").Text = lone;
+                Call(form, "GetDirectoryInfos", new DirectoryInfo(lone));
+                Assert.True(Directory.Exists(lone) && !Directory.Exists(Path.Combine(lone, "x")));
+                Directory.Delete(lone);
                 form.Close();
             });
             Assert.True(Directory.Exists(Path.Combine(root, "a")) && Directory.Exists(Path.Combine(root, "c")));
@@ -183,12 +191,25 @@ namespace UpDateImg.Tests
             Directory.CreateDirectory(Path.Combine(root, "a"));
             using (var pic = Fill(200, 100, Color.White)) pic.Save(Path.Combine(root, "a", "p.jpg"), ImageFormat.Jpeg);
             using (var wave = Fill(20, 10, Color.Red)) wave.Save(mark, ImageFormat.Png);
+            File.WriteAllText(Path.Combine(root, "a", "notes"), "no extension");
             OnUi(() =>
             {
                 var form = new ProessImg();
                 form.Show();
                 Get<TextBox>(form, "txt_selectPath").Text = root;
                 Assert.Equal(root + "_new", Get<TextBox>(form, "txt_savePath").Text);
+                // Refused for want of a watermark picture, a start leaves no save folder behind.
+                using (var shut = new System.Windows.Forms.Timer { Interval = 300 })
+                {
+                    shut.Tick += (s, e) =>
+                    {
+                        for (int i = Application.OpenForms.Count - 1; i >= 0; i--)
+                            if (Application.OpenForms[i] != form) Application.OpenForms[i].Close();
+                    };
+                    shut.Start();
+                    Call(form, "btn_proess_Click", null, EventArgs.Empty);
+                }
+                Assert.False(Directory.Exists(root + "_new"));
                 Get<TextBox>(form, "txt_wavePath").Text = mark;
                 Get<NumericUpDown>(form, "num_left").Value = 10;
                 Get<NumericUpDown>(form, "num_right").Value = 20;
@@ -199,6 +220,12 @@ namespace UpDateImg.Tests
                 Set(form, "dirSave", Directory.CreateDirectory(root + "_new"));
                 Assert.True((bool)Call(form, "CheckSet1"));
                 Call(form, "GetDirectoryInfos", new DirectoryInfo(root));
+                // While a batch runs, a control change leaves the worker's settings alone.
+                Set(form, "thread", Thread.CurrentThread);
+                Set(form, "ProViewImgPath", Path.Combine(root, "a", "p.jpg"));
+                Get<NumericUpDown>(form, "num_left").Value = 30;
+                Assert.Equal(10, Get<int>(form, "left"));
+                Set(form, "thread", null);
                 form.Close();
             });
             using (var done = new Bitmap(Path.Combine(root + "_new", "a", "p.jpg")))
