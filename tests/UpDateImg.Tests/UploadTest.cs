@@ -44,11 +44,7 @@ namespace UpDateImg.Tests
             MainFrom mf = null;
             try
             {
-                WaitPort(port);
-                site = Db.Exec("insert into SiteInf (site_name,state) values (?p0,1)", "upload test " + key);
-                channel = Db.Exec("insert into ChannelInf (site_id,channel_name,channel_url) values (?p0,'pics','/pics/')", site);
-                server = Db.Exec("insert into FtpServerInf (site_id,server_name,ftp_ip,ftp_username,ftp_pwd,ftp_ftpRoad,state) values (?p0,'loopback',?p1,'up','uppwd','/',1)",
-                    site, "127.0.0.1:" + port);
+                server = SeedServer(port, key, out site, out channel);
                 Db.Exec("insert into TaskInf (task_id,channel_id,forders,files,site_id) values (?p0,?p1,1,3,?p2)", taskId, channel, site);
                 Db.Exec("insert into ForderInf (forder_id,forder_road,forder_sumpin) values (?p0,?p1,3)", forderId, pics);
                 Db.Exec("insert into UpDateInf (task_id,forder_id,server_id,file_exten) values (?p0,?p1,?p2,'.jpg')", taskId, forderId, server);
@@ -66,12 +62,7 @@ namespace UpDateImg.Tests
                 typeof(UpDataTask).GetMethod("btn_ok_Click", BindingFlags.Instance | BindingFlags.NonPublic)
                     .Invoke(chooser, new object[] { chooser, EventArgs.Empty });
 
-                var sw = Stopwatch.StartNew();
-                while (sw.Elapsed < TimeSpan.FromSeconds(120) && Convert.ToString(Db.Scalar("select state from TaskInf where task_id=?p0", taskId)) != "2")
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(100);
-                }
+                WaitFinished(taskId);
 
                 Assert.Equal("2", Convert.ToString(Db.Scalar("select state from TaskInf where task_id=?p0", taskId)));
                 Assert.Equal("2", Convert.ToString(Db.Scalar("select state from UpDateInf where task_id=?p0", taskId)));
@@ -110,11 +101,7 @@ namespace UpDateImg.Tests
             MainFrom mf = null;
             try
             {
-                WaitPort(port);
-                site = Db.Exec("insert into SiteInf (site_name,state) values (?p0,1)", "upload test " + key);
-                channel = Db.Exec("insert into ChannelInf (site_id,channel_name,channel_url) values (?p0,'pics','/pics/')", site);
-                server = Db.Exec("insert into FtpServerInf (site_id,server_name,ftp_ip,ftp_username,ftp_pwd,ftp_ftpRoad,state) values (?p0,'loopback',?p1,'up','uppwd','/',1)",
-                    site, "127.0.0.1:" + port);
+                server = SeedServer(port, key, out site, out channel);
                 Db.Exec("insert into TaskInf (task_id,channel_id,forders,files,site_id,state) values (?p0,?p1,1,2,?p2,1)", taskId, channel, site);
                 Db.Exec("insert into ForderInf (forder_id,forder_road,forder_sumpin) values (?p0,?p1,2)", forderId, pics);
                 Db.Exec("insert into UpDateInf (task_id,forder_id,server_id,file_exten,state,updata_number,road_url,name_rand) values (?p0,?p1,?p2,'.jpg',1,2,?p3,'R')",
@@ -125,12 +112,7 @@ namespace UpDateImg.Tests
                 var form = new UpDateContrl { MdiParent = mf };
                 form.Show();
                 form.SetTaskSatrt(taskId);
-                var sw = Stopwatch.StartNew();
-                while (sw.Elapsed < TimeSpan.FromSeconds(120) && Convert.ToString(Db.Scalar("select state from TaskInf where task_id=?p0", taskId)) != "2")
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(100);
-                }
+                WaitFinished(taskId);
 
                 Assert.Equal(new[] { "p0.jpg", "p1.jpg", "p2.Jpg" }, Directory.GetFiles(pics).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
                 Assert.Equal(new[] { "R0.jpg", "R1.jpg", "R2.Jpg" }, Directory.GetFiles(Path.Combine(root, road)).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
@@ -139,6 +121,27 @@ namespace UpDateImg.Tests
             finally
             {
                 CleanUp(mf, ftpd, taskId, forderId, site, channel, server, work);
+            }
+        }
+
+        /// <summary>A site, its channel and its FTP server on the loopback port, once that port answers.</summary>
+        static long SeedServer(int port, string key, out long site, out long channel)
+        {
+            WaitPort(port);
+            site = Db.Exec("insert into SiteInf (site_name,state) values (?p0,1)", "upload test " + key);
+            channel = Db.Exec("insert into ChannelInf (site_id,channel_name,channel_url) values (?p0,'pics','/pics/')", site);
+            return Db.Exec("insert into FtpServerInf (site_id,server_name,ftp_ip,ftp_username,ftp_pwd,ftp_ftpRoad,state) values (?p0,'loopback',?p1,'up','uppwd','/',1)",
+                site, "127.0.0.1:" + port);
+        }
+
+        /// <summary>Lets the screens run until the task reaches state 2, two minutes at most.</summary>
+        static void WaitFinished(string taskId)
+        {
+            var sw = Stopwatch.StartNew();
+            while (sw.Elapsed < TimeSpan.FromSeconds(120) && Convert.ToString(Db.Scalar("select state from TaskInf where task_id=?p0", taskId)) != "2")
+            {
+                Application.DoEvents();
+                Thread.Sleep(100);
             }
         }
 
