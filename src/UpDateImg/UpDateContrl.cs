@@ -172,7 +172,7 @@ WHERE (((UpDateInf.task_id)='" + SqlText(taskNumber) + "' and UpDateInf.state<2)
                                 // Extension includes the leading dot, which Substring(1) drops.
                                 // Local files with no extension, or one that is not a whole name
                                 // of the list in any case, are deleted from disk.
-                                if (aaaa == "" || "|jpeg|JPEG|jpg|JPG|GIF|gif|BMP|bmp|".IndexOf("|" + aaaa.Substring(1).ToLowerInvariant() + "|")<0)
+                                if (aaaa == "" || "|jpeg|jpg|gif|bmp|".IndexOf("|" + aaaa.Substring(1).ToLowerInvariant() + "|")<0)
                                 {
                                     dirs[t].Delete(); ;
                                 }

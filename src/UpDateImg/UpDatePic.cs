@@ -454,7 +454,7 @@ namespace UpDateImg
 					// The empty check guards Substring(1), which drops the leading dot, against
 					// files with no extension. The extension must be a whole name of the list, in
 					// any case.
-					if(temp!="" &&  "|jpeg|JPEG|jpg|JPG|GIF|gif|BMP|bmp|".IndexOf("|"+temp.Substring(1).ToLowerInvariant()+"|")>-1)
+					if(temp!="" &&  "|jpeg|jpg|gif|bmp|".IndexOf("|"+temp.Substring(1).ToLowerInvariant()+"|")>-1)
 					{
 						picCount++;
 					}
