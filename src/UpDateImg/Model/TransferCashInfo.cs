@@ -190,8 +190,8 @@ bankid, truename,   ordersn
         }
 
         /// <summary>
-        /// Returns the number of requests for this merchant and user task, not an id. It is 0 when no row is read, so any
-        /// value above 0 means a request already exists.
+        /// Returns the number of requests for this merchant and user task, not an id. It is 0 when
+        /// no row is read, so any value above 0 means a request already exists.
         /// </summary>
         public static int GetByID_CK(UserTask theUserTask, BankListInfo theBank)
         {
