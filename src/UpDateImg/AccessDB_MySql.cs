@@ -290,7 +290,7 @@ namespace UpdateImg
         /// <summary>
         /// MYSQL输入参数
         /// </summary>
-        public static IDataParameter AddInParam(string pName, MySqlDbType2 dbType, int size, object val)
+        public static IDataParameter AddInParam(string pName, MySqlDbType dbType, int size, object val)
         {
             return new MySqlParameter(pName, dbType, size) { Value = val };
         }

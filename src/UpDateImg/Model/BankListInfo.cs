@@ -1,4 +1,5 @@
 using System;
+using MySql.Data.MySqlClient;
 
 namespace UpdateImg.Model
 {
@@ -244,7 +245,7 @@ namespace UpdateImg.Model
 		{
 			BankListInfo theInfo = null;
 			var paras = new System.Data.IDataParameter[]{
-				AccessDB_MySql.AddInParam("?id",MySqlDbType2.Int32,11,id),//数据库ID
+				AccessDB_MySql.AddInParam("?id",MySqlDbType.Int32,11,id),//数据库ID
 			};
 			AccessDB_MySql.ME.SelectReader(SQL_GetByID, paras,
 				reader =>
@@ -263,7 +264,7 @@ namespace UpdateImg.Model
 		{
 			BankListInfo theInfo = null;
 			var paras = new System.Data.IDataParameter[]{
-				AccessDB_MySql.AddInParam("?userid",MySqlDbType2.Int32,11,userID),
+				AccessDB_MySql.AddInParam("?userid",MySqlDbType.Int32,11,userID),
 			};
 			AccessDB_MySql.ME.SelectReader(SQL_GetByID2, paras,
 				reader =>
@@ -283,7 +284,7 @@ namespace UpdateImg.Model
 		{
 			int rsInt = 0;
 			var paras = new System.Data.IDataParameter[]{
-				AccessDB_MySql.AddInParam("?bankaccount",MySqlDbType2.VarChar,50,bankaccount),
+				AccessDB_MySql.AddInParam("?bankaccount",MySqlDbType.VarChar,50,bankaccount),
 			};
 			AccessDB_MySql.ME.SelectReader(SQL_GetByBankAccount_Count, paras,
 				reader =>
@@ -305,7 +306,7 @@ namespace UpdateImg.Model
 			if (String.IsNullOrEmpty(bankaccount)) return null;
 			BankListInfo theInfo = null;
 			var paras = new System.Data.IDataParameter[]{
-				AccessDB_MySql.AddInParam("?bankaccount",MySqlDbType2.VarChar,50,bankaccount),
+				AccessDB_MySql.AddInParam("?bankaccount",MySqlDbType.VarChar,50,bankaccount),
 			};
 			AccessDB_MySql.ME.SelectReader(SQL_GetByBankAccount, paras,
 				reader =>

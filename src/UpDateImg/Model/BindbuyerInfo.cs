@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using MySql.Data.MySqlClient;
 
 namespace UpdateImg.Model
 {
@@ -166,7 +167,7 @@ namespace UpdateImg.Model
         {
 
             IDataParameter[] paras = new IDataParameter[] {
-				AccessDB_MySql.AddInParam("?id",MySqlDbType2.Int32,11,id),
+				AccessDB_MySql.AddInParam("?id",MySqlDbType.Int32,11,id),
 			};
             BindbuyerInfo theInfo = null;
 
@@ -190,7 +191,7 @@ namespace UpdateImg.Model
         {
 
             IDataParameter[] paras = new IDataParameter[] {
-				AccessDB_MySql.AddInParam("?id",MySqlDbType2.Int32,11,userid),
+				AccessDB_MySql.AddInParam("?id",MySqlDbType.Int32,11,userid),
 			};
             BindbuyerInfo theInfo = null;
 

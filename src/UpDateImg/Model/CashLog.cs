@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using MySql.Data.MySqlClient;
 using System.Text;
 
 namespace UpdateImg.Model
@@ -223,7 +224,7 @@ namespace UpdateImg.Model
         {
             CashLog theInfo = null;
             var parms = new IDataParameter[]{ 
-                    AccessDB_MySql.AddInParam("?id", MySqlDbType2.Int32, 11, id)
+                    AccessDB_MySql.AddInParam("?id", MySqlDbType.Int32, 11, id)
                      };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID, parms, reader =>
             {
@@ -246,9 +247,9 @@ namespace UpdateImg.Model
         {
             CashLog theInfo = null;
             var parms = new IDataParameter[]{ 
-                AccessDB_MySql.AddInParam("?userid", MySqlDbType2.Int32, 11, theUser.id) ,
-                 AccessDB_MySql.AddInParam("?usertaskid", MySqlDbType2.Int32, 11, theUserTask.id) ,
-                 AccessDB_MySql.AddInParam("?type", MySqlDbType2.VarChar, 50, type.Trim()) 
+                AccessDB_MySql.AddInParam("?userid", MySqlDbType.Int32, 11, theUser.id) ,
+                 AccessDB_MySql.AddInParam("?usertaskid", MySqlDbType.Int32, 11, theUserTask.id) ,
+                 AccessDB_MySql.AddInParam("?type", MySqlDbType.VarChar, 50, type.Trim()) 
                  };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID2, parms, reader =>
             {
@@ -268,7 +269,7 @@ namespace UpdateImg.Model
         {
             CashLog theInfo = null;
             var parms = new IDataParameter[]{
-                AccessDB_MySql.AddInParam("?paySN", MySqlDbType2.VarChar, 100, paySn) 
+                AccessDB_MySql.AddInParam("?paySN", MySqlDbType.VarChar, 100, paySn) 
                  };
             AccessDB_MySql.ME.SelectReader(SQL_GetByPaySn, parms, reader =>
             {
@@ -292,9 +293,9 @@ namespace UpdateImg.Model
             // the checks below clashing.
             CashLog theInfo = null;
             var parms = new IDataParameter[]{ 
-                 AccessDB_MySql.AddInParam("?updatetime", MySqlDbType2.Int32, 11, updateType) ,
-                AccessDB_MySql.AddInParam("?proid", MySqlDbType2.Int32, 11, proid) ,
-                AccessDB_MySql.AddInParam("?userid", MySqlDbType2.Int32, 11, userID ?? 0)
+                 AccessDB_MySql.AddInParam("?updatetime", MySqlDbType.Int32, 11, updateType) ,
+                AccessDB_MySql.AddInParam("?proid", MySqlDbType.Int32, 11, proid) ,
+                AccessDB_MySql.AddInParam("?userid", MySqlDbType.Int32, 11, userID ?? 0)
                  };
             AccessDB_MySql.ME.SelectReader(userID == null ? SQL_GetByProID : SQL_GetByProID_User, parms, reader =>
             {
@@ -316,8 +317,8 @@ namespace UpdateImg.Model
             // and on the user.
             CashLog theInfo = null;
             var parms = new IDataParameter[]{ 
-                AccessDB_MySql.AddInParam("?proid", MySqlDbType2.Int32, 11, theOutCashInfo.id) ,
-                AccessDB_MySql.AddInParam("?userid", MySqlDbType2.Int32, 11, theOutCashInfo.userid) 
+                AccessDB_MySql.AddInParam("?proid", MySqlDbType.Int32, 11, theOutCashInfo.id) ,
+                AccessDB_MySql.AddInParam("?userid", MySqlDbType.Int32, 11, theOutCashInfo.userid) 
                  };
             AccessDB_MySql.ME.SelectReader(SQL_GetByOutCash, parms, reader =>
             {
@@ -340,7 +341,7 @@ namespace UpdateImg.Model
             // leaves 0.
             Double sumCount = 0;
             var parms = new IDataParameter[]{ 
-                AccessDB_MySql.AddInParam("?userid", MySqlDbType2.Int32, 11, theUser.id) ,
+                AccessDB_MySql.AddInParam("?userid", MySqlDbType.Int32, 11, theUser.id) ,
 
                  };
             AccessDB_MySql.ME.SelectReader(SQL_GetSumByUser, parms, reader =>
@@ -424,14 +425,14 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
             Double beforeMoney = GetSumByUser(theUser);
             Double changeMoney = beforeMoney + increase;
             IDataParameter[] parms = new IDataParameter[]{
-                AccessDB_MySql.AddInParam("?in_type",MySqlDbType2.VarChar,20,type) ,
-                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType2.Double ,20,changeMoney) ,
-                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType2.Double ,20,increase) ,
-                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType2.VarChar ,255,beizhu) ,
-                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType2.Int32 ,11,theUser.id) ,
-                AccessDB_MySql.AddInParam("?in_usertaskid",MySqlDbType2.Int32 ,11,theUserTask.id) ,
-                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType2.Int32 ,11,theUserTask.proid) ,
-                AccessDB_MySql.AddInParam("?in_shopid",MySqlDbType2.Int32 ,11,theUserTask.shopid) 
+                AccessDB_MySql.AddInParam("?in_type",MySqlDbType.VarChar,20,type) ,
+                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType.Double ,20,changeMoney) ,
+                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType.Double ,20,increase) ,
+                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType.VarChar ,255,beizhu) ,
+                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType.Int32 ,11,theUser.id) ,
+                AccessDB_MySql.AddInParam("?in_usertaskid",MySqlDbType.Int32 ,11,theUserTask.id) ,
+                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType.Int32 ,11,theUserTask.proid) ,
+                AccessDB_MySql.AddInParam("?in_shopid",MySqlDbType.Int32 ,11,theUserTask.shopid) 
             };
             int id = 0;
             // Data is taken as the new row id. A failed insert leaves id at 0, which is reported
@@ -478,18 +479,18 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
             // Rows from Insert2 carry no task, product or shop, so those ids are stored as 0.
             // optType goes into updatetime as the kind code.
             IDataParameter[] parms = new IDataParameter[]{
-                AccessDB_MySql.AddInParam("?in_type",MySqlDbType2.VarChar,20,type) ,
-                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType2.Double ,20,changeMoney) ,
-                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType2.Double ,20,increase) ,
-                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType2.VarChar ,255,beizhu) ,
-                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType2.Int32 ,11,theUser.id) ,
-                AccessDB_MySql.AddInParam("?in_usertaskid",MySqlDbType2.Int32 ,11,0) ,
-                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType2.Int32 ,11,0) ,
-                AccessDB_MySql.AddInParam("?in_shopid",MySqlDbType2.Int32 ,11,0) ,
-                AccessDB_MySql.AddInParam("?paySN",MySqlDbType2.VarChar ,255,paySn) ,
-                AccessDB_MySql.AddInParam("?payProvider",MySqlDbType2.VarChar ,255,payProvider) ,
-                AccessDB_MySql.AddInParam("?updatetime",MySqlDbType2.Int32 ,11,optType) ,
-                AccessDB_MySql.AddInParam("?optUserID",MySqlDbType2.Int32 ,11,optUserID) 
+                AccessDB_MySql.AddInParam("?in_type",MySqlDbType.VarChar,20,type) ,
+                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType.Double ,20,changeMoney) ,
+                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType.Double ,20,increase) ,
+                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType.VarChar ,255,beizhu) ,
+                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType.Int32 ,11,theUser.id) ,
+                AccessDB_MySql.AddInParam("?in_usertaskid",MySqlDbType.Int32 ,11,0) ,
+                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType.Int32 ,11,0) ,
+                AccessDB_MySql.AddInParam("?in_shopid",MySqlDbType.Int32 ,11,0) ,
+                AccessDB_MySql.AddInParam("?paySN",MySqlDbType.VarChar ,255,paySn) ,
+                AccessDB_MySql.AddInParam("?payProvider",MySqlDbType.VarChar ,255,payProvider) ,
+                AccessDB_MySql.AddInParam("?updatetime",MySqlDbType.Int32 ,11,optType) ,
+                AccessDB_MySql.AddInParam("?optUserID",MySqlDbType.Int32 ,11,optUserID) 
             };
             int id = 0;
             var ret = AccessDB_MySql.Execute_More(SQL_Insert2, parms, true);
@@ -520,13 +521,13 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
             // changed and no duplicate check is made.
             Double changeMoney = 0;
             IDataParameter[] parms = new IDataParameter[]{
-                AccessDB_MySql.AddInParam("?in_type",MySqlDbType2.VarChar,20,type) ,
-                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType2.Double ,20,changeMoney) ,
-                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType2.Double ,20,increase) ,
-                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType2.VarChar ,255,beizhu) ,
-                AccessDB_MySql.AddInParam("?in_usertaskid",MySqlDbType2.Int32 ,11,theUserTask.id) ,
-                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType2.Int32 ,11,theUserTask.proid) ,
-                AccessDB_MySql.AddInParam("?in_shopid",MySqlDbType2.Int32 ,11,theUserTask.shopid) 
+                AccessDB_MySql.AddInParam("?in_type",MySqlDbType.VarChar,20,type) ,
+                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType.Double ,20,changeMoney) ,
+                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType.Double ,20,increase) ,
+                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType.VarChar ,255,beizhu) ,
+                AccessDB_MySql.AddInParam("?in_usertaskid",MySqlDbType.Int32 ,11,theUserTask.id) ,
+                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType.Int32 ,11,theUserTask.proid) ,
+                AccessDB_MySql.AddInParam("?in_shopid",MySqlDbType.Int32 ,11,theUserTask.shopid) 
             };
             int id = 0;
             var ret = AccessDB_MySql.Execute_More(SQL_Insert_SYS, parms, true);
@@ -547,13 +548,13 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
         {
             Double changeMoney = 0;
             IDataParameter[] parms = new IDataParameter[]{
-                AccessDB_MySql.AddInParam("?in_type",MySqlDbType2.VarChar,20,type) ,
-                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType2.Double ,20,changeMoney) ,
-                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType2.Double ,20,increase) ,
-                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType2.VarChar ,255,beizhu) ,
-                AccessDB_MySql.AddInParam("?in_usertaskid",MySqlDbType2.Int32 ,11,userTaskID) ,
-                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType2.Int32 ,11,proid) ,
-                AccessDB_MySql.AddInParam("?in_shopid",MySqlDbType2.Int32 ,11,shopid) 
+                AccessDB_MySql.AddInParam("?in_type",MySqlDbType.VarChar,20,type) ,
+                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType.Double ,20,changeMoney) ,
+                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType.Double ,20,increase) ,
+                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType.VarChar ,255,beizhu) ,
+                AccessDB_MySql.AddInParam("?in_usertaskid",MySqlDbType.Int32 ,11,userTaskID) ,
+                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType.Int32 ,11,proid) ,
+                AccessDB_MySql.AddInParam("?in_shopid",MySqlDbType.Int32 ,11,shopid) 
             };
             int id = 0;
             var ret = AccessDB_MySql.Execute_More(SQL_Insert_SYS, parms, true);
@@ -588,12 +589,12 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
             Double changeMoney = beforeMoney + increase;
             // The withdrawal id goes into proid. usertaskid and shopid are not written.
             IDataParameter[] parms = new IDataParameter[]{
-                AccessDB_MySql.AddInParam("?in_type",MySqlDbType2.VarChar,20,type) ,
-                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType2.Double ,20,changeMoney) ,
-                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType2.Double ,20,increase) ,
-                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType2.VarChar ,255,beizhu) ,
-                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType2.Int32 ,11,theUser.id) ,
-                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType2.Int32 ,11,theOutCash.id)
+                AccessDB_MySql.AddInParam("?in_type",MySqlDbType.VarChar,20,type) ,
+                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType.Double ,20,changeMoney) ,
+                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType.Double ,20,increase) ,
+                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType.VarChar ,255,beizhu) ,
+                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType.Int32 ,11,theUser.id) ,
+                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType.Int32 ,11,theOutCash.id)
             };
             int id = 0;
             var ret = AccessDB_MySql.Execute_More(SQL_Insert_OutCach, parms, true);
@@ -627,13 +628,13 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
             Double beforeMoney = GetSumByUser(theUser);
             Double changeMoney = beforeMoney + increase;
             IDataParameter[] parms = new IDataParameter[]{
-                AccessDB_MySql.AddInParam("?in_type",MySqlDbType2.VarChar,20,type) ,
-                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType2.Double ,20,changeMoney) ,
-                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType2.Double ,20,increase) ,
-                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType2.VarChar ,255,beizhu) ,
-                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType2.Int32 ,11,theUser.id) ,
-                AccessDB_MySql.AddInParam("?usertaskid",MySqlDbType2.Int32 ,11,theTaskEvaluate.usertaskid) ,
-                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType2.Int32 ,11,theTaskEvaluate.id) 
+                AccessDB_MySql.AddInParam("?in_type",MySqlDbType.VarChar,20,type) ,
+                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType.Double ,20,changeMoney) ,
+                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType.Double ,20,increase) ,
+                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType.VarChar ,255,beizhu) ,
+                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType.Int32 ,11,theUser.id) ,
+                AccessDB_MySql.AddInParam("?usertaskid",MySqlDbType.Int32 ,11,theTaskEvaluate.usertaskid) ,
+                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType.Int32 ,11,theTaskEvaluate.id) 
             };
             int id = 0;
             var ret = AccessDB_MySql.Execute_More(SQL_Insert_TaskEvaluate, parms, true);
@@ -656,13 +657,13 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
             Double beforeMoney = GetSumByUser(theUser);
             Double changeMoney = beforeMoney + increase;
             IDataParameter[] parms = new IDataParameter[]{
-                AccessDB_MySql.AddInParam("?in_type",MySqlDbType2.VarChar,20,type) ,
-                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType2.Double ,20,changeMoney) ,
-                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType2.Double ,20,increase) ,
-                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType2.VarChar ,255,beizhu) ,
-                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType2.Int32 ,11,theUser.id) ,
-                AccessDB_MySql.AddInParam("?usertaskid",MySqlDbType2.Int32 ,11,theTaskEvaluate.usertaskid) ,
-                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType2.Int32 ,11,theTaskEvaluate.id) 
+                AccessDB_MySql.AddInParam("?in_type",MySqlDbType.VarChar,20,type) ,
+                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType.Double ,20,changeMoney) ,
+                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType.Double ,20,increase) ,
+                AccessDB_MySql.AddInParam("?in_beizhu",MySqlDbType.VarChar ,255,beizhu) ,
+                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType.Int32 ,11,theUser.id) ,
+                AccessDB_MySql.AddInParam("?usertaskid",MySqlDbType.Int32 ,11,theTaskEvaluate.usertaskid) ,
+                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType.Int32 ,11,theTaskEvaluate.id) 
             };
             int id = 0;
             var ret = AccessDB_MySql.Execute_More(SQL_Insert_TaskEvaluate, parms, true);
@@ -694,11 +695,11 @@ VALUES ('工单处罚', ?in_remoney, ?in_increase, '工单处罚',UNIX_TIMESTAMP
             Double beforeMoney = GetSumByUser(theUser);
             Double changeMoney = beforeMoney + increase;
             IDataParameter[] parms = new IDataParameter[]{
-                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType2.Double ,20,changeMoney) ,
-                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType2.Double ,20,increase) ,
-                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType2.Int32 ,11,theUser.id) ,
-                AccessDB_MySql.AddInParam("?usertaskid",MySqlDbType2.Int32 ,11,theUserTask.id) ,
-                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType2.Int32 ,11,theUserTask.proid) 
+                AccessDB_MySql.AddInParam("?in_remoney",MySqlDbType.Double ,20,changeMoney) ,
+                AccessDB_MySql.AddInParam("?in_increase",MySqlDbType.Double ,20,increase) ,
+                AccessDB_MySql.AddInParam("?in_userid",MySqlDbType.Int32 ,11,theUser.id) ,
+                AccessDB_MySql.AddInParam("?usertaskid",MySqlDbType.Int32 ,11,theUserTask.id) ,
+                AccessDB_MySql.AddInParam("?in_proid",MySqlDbType.Int32 ,11,theUserTask.proid) 
             };
             int id = 0;
             var ret = AccessDB_MySql.Execute_More(SQL_Insert_Schedual, parms, true);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using System.Data;
+using MySql.Data.MySqlClient;
 using Tools;
 
 namespace UpdateImg.Model
@@ -100,7 +101,7 @@ namespace UpdateImg.Model
             OutCashInfo theInfo = null;
             IDataParameter[] paras = new IDataParameter[] 
             {
-              AccessDB_MySql.AddInParam("?id",  MySqlDbType2.Int32, 11, id)
+              AccessDB_MySql.AddInParam("?id",  MySqlDbType.Int32, 11, id)
             };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID, paras, reader =>
             {
@@ -128,7 +129,7 @@ AND  `status`='已转账' AND addtime >  UNIX_TIMESTAMP(?start)  ; ";
             // with UNIX_TIMESTAMP in its session time zone.
             IDataParameter[] paras = new IDataParameter[] 
             {
-                AccessDB_MySql.AddInParam("?start", MySqlDbType2.String, 50, start.ToString("yyyy-MM-dd HH:mm"))
+                AccessDB_MySql.AddInParam("?start", MySqlDbType.String, 50, start.ToString("yyyy-MM-dd HH:mm"))
             };
             AccessDB_MySql.ME.SelectReader(SQL_GetList_NotCachLog, paras, reader =>
             {
@@ -161,7 +162,7 @@ AND  `status`='已转账' AND addtime >  UNIX_TIMESTAMP(?start)  ; ";
             int rsInt = 0;
             IDataParameter[] paras = new IDataParameter[] 
             {
-                AccessDB_MySql.AddInParam("?userid", MySqlDbType2.Int32, 11, theUser.id), 
+                AccessDB_MySql.AddInParam("?userid", MySqlDbType.Int32, 11, theUser.id), 
             };
             AccessDB_MySql.ME.SelectReader(SQL_GetCurrentDay_RecordCount, paras, reader =>
             {
@@ -200,9 +201,9 @@ VALUES (   ?money , 0 , ?bankaccount, UNIX_TIMESTAMP(NOW()), '待确认', ?useri
 
             IDataParameter[] paras = new IDataParameter[] 
             {
-                AccessDB_MySql.AddInParam("?money",  MySqlDbType2.Double, 20, money),
-                AccessDB_MySql.AddInParam("?bankaccount",  MySqlDbType2.VarChar, 50, bankInfo.bankAccount), 
-                AccessDB_MySql.AddInParam("?userid", MySqlDbType2.Int32, 11, theUser.id), 
+                AccessDB_MySql.AddInParam("?money",  MySqlDbType.Double, 20, money),
+                AccessDB_MySql.AddInParam("?bankaccount",  MySqlDbType.VarChar, 50, bankInfo.bankAccount), 
+                AccessDB_MySql.AddInParam("?userid", MySqlDbType.Int32, 11, theUser.id), 
             };
             Result rsNew = AccessDB_MySql.Execute_More(SQL_Insert, paras, true);
             if (rsNew.IsOK)
@@ -236,7 +237,7 @@ VALUES (   ?money , 0 , ?bankaccount, UNIX_TIMESTAMP(NOW()), '待确认', ?useri
             // Only requests still in '待确认' may be removed. The check uses the status on the passed
             // object.
             IDataParameter[] paras = new IDataParameter[]
-            { AccessDB_MySql.AddInParam("?id", MySqlDbType2.Int32, 11, theOutCashInfo.id) };
+            { AccessDB_MySql.AddInParam("?id", MySqlDbType.Int32, 11, theOutCashInfo.id) };
             var rs = AccessDB_MySql.Execute_More(SQL_Delete, paras, false);
             //把现金还原
             if (rs.IsOK)

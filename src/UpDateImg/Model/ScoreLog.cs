@@ -1,6 +1,7 @@
 using System;
 
 using System.Data;
+using MySql.Data.MySqlClient;
 using Tools;
 
 namespace UpdateImg.Model
@@ -130,7 +131,7 @@ namespace UpdateImg.Model
             ScoreLog theInfo = null;
             IDataParameter[] paras = new IDataParameter[] 
             {
-              AccessDB_MySql.AddInParam("?id",  MySqlDbType2.Int32, 11, id)
+              AccessDB_MySql.AddInParam("?id",  MySqlDbType.Int32, 11, id)
             };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID, paras, reader =>
             {
@@ -157,7 +158,7 @@ namespace UpdateImg.Model
             int sumCount = 0;
             IDataParameter[] paras = new IDataParameter[] 
             {
-                AccessDB_MySql.AddInParam("?userid",  MySqlDbType2.Int32, 11, theUser.id)
+                AccessDB_MySql.AddInParam("?userid",  MySqlDbType.Int32, 11, theUser.id)
             };
             AccessDB_MySql.ME.SelectReader(SQL_GetSumByUser, paras, reader =>
             {
@@ -187,11 +188,11 @@ VALUES (?in_userid, ?in_original_score, ?in_score_info, ?in_score_now, ?in_descr
             int score_now = original_score + score_info;
             IDataParameter[] paras = new IDataParameter[] 
             {
-                AccessDB_MySql.AddInParam("?in_userid", MySqlDbType2.Int32, 11, theUser.id), 
-                AccessDB_MySql.AddInParam("?in_original_score", MySqlDbType2.Int32, 11, original_score), 
-                AccessDB_MySql.AddInParam("?in_score_info", MySqlDbType2.Int32, 11, score_info), 
-                AccessDB_MySql.AddInParam("?in_score_now", MySqlDbType2.Int32, 11, score_now), 
-                AccessDB_MySql.AddInParam("?in_description", MySqlDbType2.VarChar, 250, description)
+                AccessDB_MySql.AddInParam("?in_userid", MySqlDbType.Int32, 11, theUser.id), 
+                AccessDB_MySql.AddInParam("?in_original_score", MySqlDbType.Int32, 11, original_score), 
+                AccessDB_MySql.AddInParam("?in_score_info", MySqlDbType.Int32, 11, score_info), 
+                AccessDB_MySql.AddInParam("?in_score_now", MySqlDbType.Int32, 11, score_now), 
+                AccessDB_MySql.AddInParam("?in_description", MySqlDbType.VarChar, 250, description)
             };
             int id = 0;
             Result rsNew = AccessDB_MySql.Execute_More(SQL_Insert, paras, true);

@@ -1,6 +1,7 @@
 using System;
 
 using System.Data;
+using MySql.Data.MySqlClient;
 
 using Tools;
 
@@ -205,7 +206,7 @@ namespace UpdateImg.Model
             ShopInfo theInfo = null;
             IDataParameter[] paras = new IDataParameter[] 
             {
-              AccessDB_MySql.AddInParam("?id",  MySqlDbType2.Int32, 11, id)
+              AccessDB_MySql.AddInParam("?id",  MySqlDbType.Int32, 11, id)
             };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID, paras, reader =>
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using MySql.Data.MySqlClient;
 
 namespace UpdateImg.Model
 {
@@ -37,7 +38,7 @@ namespace UpdateImg.Model
         public static SystemInfo GetByID(int id)
         {
             SystemInfo theInfo = null;
-            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType2.Int32, 11, id) };
+            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType.Int32, 11, id) };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID, parms, delegate (IDataReader reader)
             {
                 if (reader.Read())

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using MySql.Data.MySqlClient;
 using Tools;
 
 namespace UpdateImg.Model
@@ -68,7 +69,7 @@ VALUES (?usertaskid, ?sellerid, ?doid, ?iscommission, ?isbyimg, ?content, ?imgco
         public static TaskEvaluateInfo GetByID(int id)
         {
             TaskEvaluateInfo theInfo = null;
-            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType2.Int32, 11, id) };
+            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType.Int32, 11, id) };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID, parms, delegate (IDataReader reader)
             {
                 if (reader.Read())
@@ -94,13 +95,13 @@ VALUES (?usertaskid, ?sellerid, ?doid, ?iscommission, ?isbyimg, ?content, ?imgco
             if (!rlt.IsOK) return rlt;
 
             IDataParameter[] parms = new IDataParameter[] {
-                AccessDB_MySql.AddInParam("?usertaskid", MySqlDbType2.Int32, 11, theUserTask.id),
-                AccessDB_MySql.AddInParam("?sellerid", MySqlDbType2.Int32, 11, theUserTask.merchantid),
-                AccessDB_MySql.AddInParam("?doid", MySqlDbType2.Int32, 11, theUserTask.userid),
-                AccessDB_MySql.AddInParam("?iscommission", MySqlDbType2.Double, 20, commission),
-                AccessDB_MySql.AddInParam("?isbyimg", MySqlDbType2.Int32, 11, isByImg ? 1 : 0),
-                AccessDB_MySql.AddInParam("?content", MySqlDbType2.Text, 0, content),
-                AccessDB_MySql.AddInParam("?imgcontent", MySqlDbType2.Text, 0, imgContent),
+                AccessDB_MySql.AddInParam("?usertaskid", MySqlDbType.Int32, 11, theUserTask.id),
+                AccessDB_MySql.AddInParam("?sellerid", MySqlDbType.Int32, 11, theUserTask.merchantid),
+                AccessDB_MySql.AddInParam("?doid", MySqlDbType.Int32, 11, theUserTask.userid),
+                AccessDB_MySql.AddInParam("?iscommission", MySqlDbType.Double, 20, commission),
+                AccessDB_MySql.AddInParam("?isbyimg", MySqlDbType.Int32, 11, isByImg ? 1 : 0),
+                AccessDB_MySql.AddInParam("?content", MySqlDbType.Text, 0, content),
+                AccessDB_MySql.AddInParam("?imgcontent", MySqlDbType.Text, 0, imgContent),
             };
             int entityID = 0;
             var r = AccessDB_MySql.Execute_More(SQL_Insert, parms, true);
@@ -119,8 +120,8 @@ VALUES (?usertaskid, ?sellerid, ?doid, ?iscommission, ?isbyimg, ?content, ?imgco
         public Result Update_doing(int doing)
         {
             IDataParameter[] parms = new IDataParameter[] {
-                AccessDB_MySql.AddInParam("?id", MySqlDbType2.Int32, 11, id),
-                AccessDB_MySql.AddInParam("?doing", MySqlDbType2.Int32, 11, doing),
+                AccessDB_MySql.AddInParam("?id", MySqlDbType.Int32, 11, id),
+                AccessDB_MySql.AddInParam("?doing", MySqlDbType.Int32, 11, doing),
             };
             return AccessDB_MySql.Execute_More(SQL_Update_doing, parms, false);
         }

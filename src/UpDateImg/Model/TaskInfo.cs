@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using MySql.Data.MySqlClient;
 
 namespace UpdateImg.Model
 {
@@ -79,7 +80,7 @@ namespace UpdateImg.Model
         {
             TaskInfo theInfo = null;
 
-            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType2.Int32, 11, id) };
+            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType.Int32, 11, id) };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID, parms, delegate (IDataReader reader)
             {
                 if (reader.Read())

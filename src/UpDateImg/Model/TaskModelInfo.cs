@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using MySql.Data.MySqlClient;
 
 namespace UpdateImg.Model
 {
@@ -48,7 +49,7 @@ namespace UpdateImg.Model
         /// </summary>
         public static TaskModelInfo GetByID(int id)
         {
-            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType2.Int32, 11, id) };
+            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType.Int32, 11, id) };
             return Get(SQL_GetByID, parms);
         }
 
@@ -57,7 +58,7 @@ namespace UpdateImg.Model
         /// </summary>
         public static TaskModelInfo GetByID2(string mark)
         {
-            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?mark", MySqlDbType2.VarChar, 50, mark) };
+            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?mark", MySqlDbType.VarChar, 50, mark) };
             return Get(SQL_GetByID2, parms);
         }
 

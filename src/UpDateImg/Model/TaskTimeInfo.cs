@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using MySql.Data.MySqlClient;
 
 namespace UpdateImg.Model
 {
@@ -48,7 +49,7 @@ namespace UpdateImg.Model
         public static TaskTimeInfo GetByID2(string mark)
         {
             TaskTimeInfo theInfo = null;
-            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?mark", MySqlDbType2.VarChar, 50, mark) };
+            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?mark", MySqlDbType.VarChar, 50, mark) };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID2, parms, delegate (IDataReader reader)
             {
                 if (reader.Read())

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using MySql.Data.MySqlClient;
 using Tools;
 
 namespace UpdateImg.Model
@@ -163,9 +164,9 @@ namespace UpdateImg.Model
         public Result Update_Satatu(int status, int flag)
         {
             IDataParameter[] parms = new IDataParameter[] {
-                AccessDB_MySql.AddInParam("?id",  MySqlDbType2.Int32, 11, id) ,
-                AccessDB_MySql.AddInParam("?status",  MySqlDbType2.Int32, 11, status) ,
-                AccessDB_MySql.AddInParam("?flag",  MySqlDbType2.Int32, 11, flag ),
+                AccessDB_MySql.AddInParam("?id",  MySqlDbType.Int32, 11, id) ,
+                AccessDB_MySql.AddInParam("?status",  MySqlDbType.Int32, 11, status) ,
+                AccessDB_MySql.AddInParam("?flag",  MySqlDbType.Int32, 11, flag ),
 
             };
             var ss = AccessDB_MySql.Execute_More(SQL_Update_Satatu, parms, false);
@@ -188,7 +189,7 @@ namespace UpdateImg.Model
         public Result Update_OrderPice()
         {
             IDataParameter[] parms = new IDataParameter[] {
-                AccessDB_MySql.AddInParam("?userTaskid",  MySqlDbType2.Int32, 11, this.id ),
+                AccessDB_MySql.AddInParam("?userTaskid",  MySqlDbType.Int32, 11, this.id ),
             };
             var ss = AccessDB_MySql.Execute_More(SQL_Update_OrderPice, parms, false);
             return ss;
@@ -200,9 +201,9 @@ namespace UpdateImg.Model
         public Result Update_TaskEvaluate(int status = 5, int showpicbtn = 0)
         {
             IDataParameter[] parms = new IDataParameter[] {
-                AccessDB_MySql.AddInParam("?id",  MySqlDbType2.Int32, 11, id) ,
-                AccessDB_MySql.AddInParam("?status",  MySqlDbType2.Int32, 11, status) ,
-                AccessDB_MySql.AddInParam("?showpicbtn",  MySqlDbType2.Int32, 11, showpicbtn ),
+                AccessDB_MySql.AddInParam("?id",  MySqlDbType.Int32, 11, id) ,
+                AccessDB_MySql.AddInParam("?status",  MySqlDbType.Int32, 11, status) ,
+                AccessDB_MySql.AddInParam("?showpicbtn",  MySqlDbType.Int32, 11, showpicbtn ),
 
             };
             var ss = AccessDB_MySql.Execute_More(SQL_Update_TaskEvaluate, parms, false);
@@ -259,7 +260,7 @@ namespace UpdateImg.Model
         {
             UserTask theInfo = null;
 
-            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType2.Int32, 11, id) };
+            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?id", MySqlDbType.Int32, 11, id) };
             AccessDB_MySql.ME.SelectReader(SQL_GetByID, parms, delegate (IDataReader reader)
             {
                 if (reader.Read())
@@ -285,7 +286,7 @@ namespace UpdateImg.Model
         public static int GetOverTimeNotEndByUser(int userID)
         {
             int cc = 0;
-            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?userid", MySqlDbType2.Int32, 11, userID) };
+            IDataParameter[] parms = new IDataParameter[] { AccessDB_MySql.AddInParam("?userid", MySqlDbType.Int32, 11, userID) };
             AccessDB_MySql.ME.SelectReader(SQL_GetOverTimeNotEndByUser, parms, delegate (IDataReader reader)
             {
                 if (reader.Read())
@@ -378,18 +379,18 @@ UPDATE zxjy_tasktime SET takenumber= takenumber+1 WHERE id=?timeid ; ";
             // ?n_tasktimeid. The row starts with status 0 and flag 0, and both timestamps come
             // from the database clock.
             IDataParameter[] parms = new IDataParameter[] {
-                AccessDB_MySql.AddInParam("?in_tasksn",  MySqlDbType2.VarChar, 11, tasksn ),
-                AccessDB_MySql.AddInParam("?in_userid",  MySqlDbType2.Int32, 11, theUser.id ),
-                AccessDB_MySql.AddInParam("?in_shopid",  MySqlDbType2.Int32, 11, theTask.shopid ),
-                AccessDB_MySql.AddInParam("?in_taskid",  MySqlDbType2.Int32, 11, theTask.id ),
-                AccessDB_MySql.AddInParam("?in_status",  MySqlDbType2.Int32, 11, 0 ),
-                AccessDB_MySql.AddInParam("?in_buyerid",  MySqlDbType2.Int32, 11, buyerInfo.id ),
-                AccessDB_MySql.AddInParam("?n_tasktimeid", MySqlDbType2.Int32, 11, theTime.id ),
-                AccessDB_MySql.AddInParam("?in_taskmodelid",  MySqlDbType2.Int32, 11, theModel.id ),
-                AccessDB_MySql.AddInParam("?in_proid",  MySqlDbType2.Int32, 11, theTask.proid ),
-                 AccessDB_MySql.AddInParam("?orderprice",  MySqlDbType2.VarChar, 8, theModel.price ),
-                AccessDB_MySql.AddInParam("?commission",  MySqlDbType2.VarChar, 8, commission.ToString() ),
-                 AccessDB_MySql.AddInParam("?merchantid",  MySqlDbType2.Int32, 11, theTask.userid )
+                AccessDB_MySql.AddInParam("?in_tasksn",  MySqlDbType.VarChar, 11, tasksn ),
+                AccessDB_MySql.AddInParam("?in_userid",  MySqlDbType.Int32, 11, theUser.id ),
+                AccessDB_MySql.AddInParam("?in_shopid",  MySqlDbType.Int32, 11, theTask.shopid ),
+                AccessDB_MySql.AddInParam("?in_taskid",  MySqlDbType.Int32, 11, theTask.id ),
+                AccessDB_MySql.AddInParam("?in_status",  MySqlDbType.Int32, 11, 0 ),
+                AccessDB_MySql.AddInParam("?in_buyerid",  MySqlDbType.Int32, 11, buyerInfo.id ),
+                AccessDB_MySql.AddInParam("?n_tasktimeid", MySqlDbType.Int32, 11, theTime.id ),
+                AccessDB_MySql.AddInParam("?in_taskmodelid",  MySqlDbType.Int32, 11, theModel.id ),
+                AccessDB_MySql.AddInParam("?in_proid",  MySqlDbType.Int32, 11, theTask.proid ),
+                 AccessDB_MySql.AddInParam("?orderprice",  MySqlDbType.VarChar, 8, theModel.price ),
+                AccessDB_MySql.AddInParam("?commission",  MySqlDbType.VarChar, 8, commission.ToString() ),
+                 AccessDB_MySql.AddInParam("?merchantid",  MySqlDbType.Int32, 11, theTask.userid )
             };
             int entityID = 0;
             var r = AccessDB_MySql.Execute_More(SQL_Insert, parms, true);
@@ -403,9 +404,9 @@ UPDATE zxjy_tasktime SET takenumber= takenumber+1 WHERE id=?timeid ; ";
             }
 
             parms = new IDataParameter[] {
-                AccessDB_MySql.AddInParam("?taskid",  MySqlDbType2.Int32, 11, retInfo.taskid ),
-                AccessDB_MySql.AddInParam("?modelid",  MySqlDbType2.Int32, 11, retInfo.taskmodelid),
-                AccessDB_MySql.AddInParam("?timeid",  MySqlDbType2.Int32, 11, retInfo.tasktimeid )
+                AccessDB_MySql.AddInParam("?taskid",  MySqlDbType.Int32, 11, retInfo.taskid ),
+                AccessDB_MySql.AddInParam("?modelid",  MySqlDbType.Int32, 11, retInfo.taskmodelid),
+                AccessDB_MySql.AddInParam("?timeid",  MySqlDbType.Int32, 11, retInfo.tasktimeid )
             };
             // The three counters move together in one batch, and the commission is charged only
             // after this batch succeeds.
@@ -446,7 +447,7 @@ UPDATE zxjy_tasktime SET takenumber= takenumber-1 WHERE id=?timeid ; ";
             lock (AccessDB_MySql.ME)
             {
                 IDataParameter[] parms = new IDataParameter[] {
-                AccessDB_MySql.AddInParam("?userTaskid",  MySqlDbType2.Int32, 11, theUserTask.id ) ,
+                AccessDB_MySql.AddInParam("?userTaskid",  MySqlDbType.Int32, 11, theUserTask.id ) ,
             };
                 Result ss;
                 Result r = Result.OK;
@@ -471,9 +472,9 @@ UPDATE zxjy_tasktime SET takenumber= takenumber-1 WHERE id=?timeid ; ";
                     if (taskInfo == null || taskInfo.qrnumber <= 0) return r.IsOK ? ss : r;
 
                     parms = new IDataParameter[] {
-                        AccessDB_MySql.AddInParam("?taskid",  MySqlDbType2.Int32, 11, theUserTask.taskid),
-                        AccessDB_MySql.AddInParam("?modelid",  MySqlDbType2.Int32, 11, theUserTask.taskmodelid),
-                        AccessDB_MySql.AddInParam("?timeid",  MySqlDbType2.Int32, 11, theUserTask.tasktimeid )
+                        AccessDB_MySql.AddInParam("?taskid",  MySqlDbType.Int32, 11, theUserTask.taskid),
+                        AccessDB_MySql.AddInParam("?modelid",  MySqlDbType.Int32, 11, theUserTask.taskmodelid),
+                        AccessDB_MySql.AddInParam("?timeid",  MySqlDbType.Int32, 11, theUserTask.tasktimeid )
                     };
                     ss = AccessDB_MySql.Execute_More(SQL_Reduce_TaskNumber, parms, false);
                 }

@@ -1,1 +1,0 @@
-global using MySqlDbType2 = MySql.Data.MySqlClient.MySqlDbType;
