@@ -83,7 +83,7 @@ namespace UpdateImg
             }
 
             //记录下单利润信息
-            var _ttransfer= TransferCashInfo.Insert(ut);
+            TransferCashInfo.Insert(ut);
             //更新任务单结算状态
             ut.Update_OrderPice();
 
@@ -208,8 +208,7 @@ namespace UpdateImg
             }
 
             //用户充值
-            var _rlt = user.Recharge(money, PaySN, PayProvider,Remark,optUserID );
-            return _rlt;
+            return user.Recharge(money, PaySN, PayProvider,Remark,optUserID );
         }
 
         /// <summary>
@@ -261,8 +260,7 @@ namespace UpdateImg
             if (cus.userid != user.id) return new Result(false, "操作用户不匹配");
  
             //取消充值
-            var _rlt = cus.Cancel_Money( money,  Remark, optUserID);
-            return _rlt;
+            return cus.Cancel_Money( money,  Remark, optUserID);
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)] //线程锁
@@ -483,8 +481,8 @@ namespace UpdateImg
             if (rlt.IsOK)
             {
                 //优化1,添加同步日志记录数据
-                var cl1 = CashLog.Insert_TaskEvaluate(te, "评价任务佣金", te.iscommission, "刷手放弃评价任务，返还发布评价任务佣金给商家");
-                var cl2 = CashLog.Insert_SYS2(te.usertaskid, "平台佣金", te.iscommission * -1, "返回商家已支付的评价任务佣金", te.id, 0);
+                CashLog.Insert_TaskEvaluate(te, "评价任务佣金", te.iscommission, "刷手放弃评价任务，返还发布评价任务佣金给商家");
+                CashLog.Insert_SYS2(te.usertaskid, "平台佣金", te.iscommission * -1, "返回商家已支付的评价任务佣金", te.id, 0);
             }
             return rlt;
         }

@@ -74,7 +74,7 @@ namespace UpdateImg
         private static void MainProcess(IAsyncResult ar)
         {
             var context = listener.EndGetContext(ar);
-            var noUse = listener.BeginGetContext(MainProcess, null);
+            listener.BeginGetContext(MainProcess, null);
 
             //---响应---
             var response = context.Response;
@@ -87,8 +87,7 @@ namespace UpdateImg
                 Interlocked.Increment(ref _LineUpCount);
                 Console.WriteLine("###>{0}=>{1}\r\n=>请求数:{2}=>用户数:{3}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), request.Url.ToString(), _LineUpCount, _ListUserID.Count);
 
-                bool result;
-                lock (_RedisClient) result = RedisClient.Set<int>("LineUpCount", _LineUpCount);
+                lock (_RedisClient) RedisClient.Set<int>("LineUpCount", _LineUpCount);
 
                 string taskid = request.QueryString["TaskID"] ?? string.Empty;
 
@@ -96,13 +95,13 @@ namespace UpdateImg
                 {
                     if (_LineUpCount > 100)
                     {
-                        byte[] btaa = Encoding.UTF8.GetBytes("200".ToString());
-                        response.OutputStream.Write(btaa, 0, btaa.Length);
+                        byte[] bt = Encoding.UTF8.GetBytes("200");
+                        response.OutputStream.Write(bt, 0, bt.Length);
                     }
                     else
                     {
-                        byte[] btaa = Encoding.UTF8.GetBytes(_LineUpCount.ToString());
-                        response.OutputStream.Write(btaa, 0, btaa.Length);
+                        byte[] bt = Encoding.UTF8.GetBytes(_LineUpCount.ToString());
+                        response.OutputStream.Write(bt, 0, bt.Length);
                     }
                 }
                 else if (!string.IsNullOrEmpty(request.QueryString["ActionTag"]))
@@ -110,8 +109,6 @@ namespace UpdateImg
                     Result rs = Result.NONE;
 
                     var actionTag = request.QueryString["ActionTag"];
-
-                    bool noUse1 = true;
 
                     Console.WriteLine("{0}===>{1}", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), request.Url.ToString());
 
@@ -160,13 +157,10 @@ namespace UpdateImg
                         _ListUserID.Add(uid);
                     }
 
-                    UserSessionInfo thisUserSessionInfo = null;
                     lock (_ListUserID)
                     {
                         if (_ListUserID.Contains(uid))
                             _ListUserID.Remove(uid);
-
-                        thisUserSessionInfo = null;
                     }
                 }
                 else if (!string.IsNullOrEmpty(request.QueryString["EnlookID"]))

@@ -64,30 +64,30 @@ SELECT usertaskid FROM lorbetor_cashlog WHERE  type='任务佣金' AND increase 
 
         private static void RunTime()
         {
-            System.Timers.Timer ti = new System.Timers.Timer();
-            ti.Interval = 1000 * 60 * 50; //50分钟
-            ti.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
-            ti.AutoReset = true;
-            ti.Enabled = true;
+            System.Timers.Timer timer = new System.Timers.Timer();
+            timer.Interval = 1000 * 60 * 50; //50分钟
+            timer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
+            timer.AutoReset = true;
+            timer.Enabled = true;
         }
 
         private static void OnTimedEvent(object source, System.Timers.ElapsedEventArgs e)
         {
             //商家在约定任务时间后，冻结账号
-            int num = DateTime.Now.Hour;
-            if (num == 14 || num == 15)
+            int hour = DateTime.Now.Hour;
+            if (hour == 14 || hour == 15)
             {
                 User.Update_UserStatusToNotPayPrincipal(1);
 
                 Loger.LogW("冻结未在12点本金转账的商家计时事件-->" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             }
-            else if (num == 2)
+            else if (hour == 2)
             {
                 DoNotPayTask_SendMoney();
 
                 Loger.LogW("对未支付佣金(刷手)的补充处理的事件计时-->" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             }
-            else if (num == 3)
+            else if (hour == 3)
             {
 
             }
@@ -115,7 +115,7 @@ SELECT usertaskid FROM lorbetor_cashlog WHERE  type='任务佣金' AND increase 
                 string strJson = System.Text.Encoding.UTF8.GetString(msByte);
                 ms.Close();
 
-                ps = Tools.PublicMethod._Jserialize.Deserialize(strJson, (Type)null) as Dictionary<string, object>;
+                ps = Tools.PublicMethod._Jserialize.Deserialize(strJson, null) as Dictionary<string, object>;
             }
             catch (Exception ex)
             {

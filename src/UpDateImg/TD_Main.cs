@@ -26,8 +26,8 @@ namespace UpdateImg
             {
                 lock (LOCKER)
                 {
-                    TD_User tempTask = _Top.FindUser(userID);
-                    if (tempTask == null)
+                    TD_User tempUser = _Top.FindUser(userID);
+                    if (tempUser == null)
                     {
                         TD_User lastUser = _Top.GetLastUser();
 
@@ -65,11 +65,11 @@ namespace UpdateImg
         {
             if (_Top == null) return;
 
-            TD_User tempTask = _Top.FindUser(userID);
+            TD_User tempUser = _Top.FindUser(userID);
 
-            if (tempTask != null)
+            if (tempUser != null)
             {
-                tempTask.RemoveMe();
+                tempUser.RemoveMe();
             }
         }
 

@@ -129,7 +129,6 @@ namespace UpdateImg
                         {
                             app.SendMsg(rs);
                             Thread.Sleep(300);
-                            wsSession = null;
                             if (wsHost.Sessions.TryGetSession(app.ID, out wsSession))
                             {
                                 wsHost.Sessions.CloseSession(app.ID);
