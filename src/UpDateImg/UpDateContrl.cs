@@ -168,13 +168,13 @@ WHERE (((UpDateInf.task_id)='" + SqlText(taskNumber) + "' and UpDateInf.state<2)
                             //删除其中非图片的类型
                             for (int t = dirs.Length - 1; t > -1; t--)
                             {
-                                string aaaa = dirs[t].Extension;
+                                string extension = dirs[t].Extension;
                                 // Extension includes the leading dot, which Substring(1) drops.
                                 // Local files with no extension, or one that is not a whole name
                                 // of the list in any case, are deleted from disk.
-                                if (aaaa == "" || "|jpeg|jpg|gif|bmp|".IndexOf("|" + aaaa.Substring(1).ToLowerInvariant() + "|")<0)
+                                if (extension == "" || "|jpeg|jpg|gif|bmp|".IndexOf("|" + extension.Substring(1).ToLowerInvariant() + "|")<0)
                                 {
-                                    dirs[t].Delete(); ;
+                                    dirs[t].Delete();
                                 }
                             }
                             nowLength = dir.GetFiles().Length;
