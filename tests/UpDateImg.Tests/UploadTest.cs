@@ -14,7 +14,7 @@ using Xunit;
 namespace UpDateImg.Tests
 {
     /// <summary>
-    /// Issue 6: a task of one folder of pictures, started from UpDataTask as the program does,
+    /// A task of one folder of pictures, started from UpDataTask as the program does,
     /// is uploaded by UpDateContrl through FTPClient to an FTP server on loopback.
     /// </summary>
     [Collection("Screens")]
@@ -80,7 +80,7 @@ namespace UpDateImg.Tests
         }
 
         /// <summary>
-        /// Issue 16: a started folder (state 1, 2 files sent) whose pictures changed since the scan
+        /// A started folder (state 1, 2 files sent) whose pictures changed since the scan
         /// restarts from its first file in its stored remote folder. Its mixed-case picture is kept
         /// and sent; a file whose extension is only part of a picture extension is deleted.
         /// </summary>
